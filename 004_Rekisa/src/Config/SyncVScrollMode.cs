@@ -1,0 +1,12 @@
+namespace Rekisa.Config
+{
+}
+
+namespace Rekisa.Forms
+{
+	public enum SyncVScrollMode
+	{
+		Cursor,
+		DiffGroup,
+	}
+}

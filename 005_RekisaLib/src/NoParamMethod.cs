@@ -1,0 +1,7 @@
+namespace RekisaLib
+{
+    /// <summary>
+    /// Callback with no arguments and no result.
+    /// </summary>
+    public delegate void NoParamMethod();
+}
