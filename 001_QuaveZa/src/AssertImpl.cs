@@ -247,6 +247,20 @@ namespace QuaveZa {
 			return buf.ToString();
 		}
 
+		/// <summary>
+		/// Null when method throws a T; otherwise the error text.
+		/// </summary>
+		public static string ExpectedException<T>(MethodT method) where T : Exception {
+			try {
+				method();
+			} catch (T) {
+				return null;
+			} catch (Exception e) {
+				return string.Format("例外 {0} が予想されましたが、{1} が発生しました。", typeof(T).FullName, e.GetType().FullName);
+			}
+			return string.Format("例外 {0} が予想されましたが、発生しませんでした。", typeof(T).FullName);
+		}
+
 		static string NullEqualsMsg(object expected, object actual) {
 			StringBuilder buf = new StringBuilder();
 			buf.Append("予想値:");

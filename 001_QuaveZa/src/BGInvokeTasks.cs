@@ -31,10 +31,10 @@ namespace QuaveZa
 
 			protected override void DoRun()
 			{
-				// At the end of the sequence the enumerator is disposed here, and OnCompleted
-				// disposes it again; disposing an enumerator twice is expected to do nothing.
-				bool e = !flow.MoveNext();
-				if(e) flow.Dispose();
+				// At the end of the sequence the enumerator is disposed here and isEnd is set, so
+				// the task completes and OnCompleted leaves it alone.
+				isEnd = !flow.MoveNext();
+				if(isEnd) flow.Dispose();
 			}
 
 			protected override bool DoCallback()

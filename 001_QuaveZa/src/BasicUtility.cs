@@ -330,7 +330,7 @@ namespace QuaveZa {
 		////////////////////////////////////////////////////////////////
 		// 大小比較系
 
-		static public T Max<T>(T left, T right) where T : IComparable<T> {
+		static public T Max<T>(this T left, T right) where T : IComparable<T> {
 			// On a tie the left argument is returned, and Min below does the same.
 			if (Comparer<T>.Default.Compare(left, right) >= 0) {
 				return left;
@@ -338,7 +338,7 @@ namespace QuaveZa {
 			return right;
 		}
 
-		static public T Min<T>(T left, T right) where T : IComparable<T> {
+		static public T Min<T>(this T left, T right) where T : IComparable<T> {
 			if (Comparer<T>.Default.Compare(left, right) <= 0) {
 				return left;
 			}

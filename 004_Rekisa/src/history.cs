@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using QuaveZa.IO;
 
 using RekisaLib;
-using RekisaLib.Data;
 using RekisaLib.Utility;
 
 namespace Rekisa {

@@ -73,5 +73,6 @@ namespace QuaveZa.Algorithm
 	{
 		Add,
 		Reuse,
+		DoNothing,
 	}
 }

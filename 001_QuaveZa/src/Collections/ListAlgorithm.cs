@@ -175,7 +175,7 @@ namespace QuaveZa.Collections
         /// the compacting path with a single range removal. Enumerating the sequence here is what
         /// carries out the removal.
         /// </summary>
-        public static int RemovesAs<T>(IList<T> list, FunctionT<T, bool> pred)
+        public static int RemovesAs<T>(this IList<T> list, FunctionT<T, bool> pred)
         {
             int count = 0;
 
@@ -332,7 +332,7 @@ namespace QuaveZa.Collections
             return list.ToArray();
         }
 
-        public static T[] ToArray<T>(IEnumerable<T> enumerable)
+        public static T[] ToArray<T>(this IEnumerable<T> enumerable)
         {
             var collection = enumerable as ICollection<T>;
             if (collection != null)
@@ -365,7 +365,7 @@ namespace QuaveZa.Collections
             return result;
         }
 
-        public static ValuePair<Key, Value>[] ToValuePairs<Key, Value>(IDictionary<Key, Value> input)
+        public static ValuePair<Key, Value>[] ToValuePairs<Key, Value>(this IDictionary<Key, Value> input)
         {
             if (input == null)
             {
@@ -382,7 +382,7 @@ namespace QuaveZa.Collections
             return output;
         }
 
-        public static Dictionary<Key, Value> ToDictionary<Key, Value>(ValuePair<Key, Value>[] input)
+        public static Dictionary<Key, Value> ToDictionary<Key, Value>(this ValuePair<Key, Value>[] input)
         {
             if (input == null)
             {
@@ -663,7 +663,7 @@ namespace QuaveZa.Collections
         /// <summary>
         /// 配列のハッシュ値を計算します。
         /// </summary>
-        public static int ToHashCode<T>(IEnumerable<T> list)
+        public static int ToHashCode<T>(this IEnumerable<T> list)
         {
             return ListAlgorithm.ToHashCode(list, BasicUtility.ToHashCodeAs);
         }
@@ -789,7 +789,7 @@ namespace QuaveZa.Collections
             return -1;
         }
 
-        public static IList<T> Subset<T>(IList<T> list, int index, int count)
+        public static IList<T> Subset<T>(this IList<T> list, int index, int count)
         {
             if (list == null)
             {
@@ -820,7 +820,7 @@ namespace QuaveZa.Collections
             }
         }
 
-        public static IList<T> Subset<T>(IList<T> list, int index)
+        public static IList<T> Subset<T>(this IList<T> list, int index)
         {
             return ListAlgorithm.Subset(list, index, list.Count - index);
         }

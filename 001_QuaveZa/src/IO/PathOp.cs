@@ -13,7 +13,7 @@ namespace QuaveZa.IO
 	{
 		public static PathOp MainModule
 		{
-			get { return new PathOp(Process.GetCurrentProcess().MainModule.FileName); }
+			get { return new PathOp(System.Reflection.Assembly.GetEntryAssembly().Location); }
 		}
 		public static PathOp ApplicationDirectory
 		{

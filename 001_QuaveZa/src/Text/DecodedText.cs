@@ -1,6 +1,4 @@
 using System.Text;
-using QuaveZa.Properties;
-using QuaveZa.Serialization;
 
 namespace QuaveZa.Text
 {

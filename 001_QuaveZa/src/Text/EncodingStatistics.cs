@@ -10,7 +10,6 @@ using QuaveZa.Algorithm;
 using QuaveZa.Collections;
 using QuaveZa.Algorithm.Graph;
 using QuaveZa.IO;
-using QuaveZa.Serialization;
 using QuaveZa.Text;
 using QuaveZa.Text.TextDecoders;
 using System.Runtime.Serialization;

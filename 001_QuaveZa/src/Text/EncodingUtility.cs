@@ -42,7 +42,7 @@ namespace QuaveZa.Text
         /// <summary>
         /// Compares by Encoding equality with the UTF-16 LE and BE instances.
         /// </summary>
-        public static bool IsPreambleRequied(Encoding encoding)
+        public static bool IsPreambleRequied(this Encoding encoding)
         {
             return Array.IndexOf(PreambleRequireEncodingList, encoding) != -1;
         }

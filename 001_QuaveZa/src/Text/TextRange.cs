@@ -2,8 +2,6 @@ namespace QuaveZa.Text
 {
     using System;
     using QuaveZa.Collections;
-    using QuaveZa.Formatters;
-    using QuaveZa.Runtime.CompilerServices;
 
     [ValueTreeFromMembers]
     public struct TextRange : IEquatable<TextRange>

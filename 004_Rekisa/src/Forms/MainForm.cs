@@ -9,8 +9,6 @@ using System.Text;
 using QuaveZa;
 using QuaveZa.Drawing;
 using QuaveZa.Text;
-using QuaveZa.Win32;
-using QuaveZa.Intl;
 
 using RekisaLib;
 using RekisaLib.Text;

@@ -1,18 +1,12 @@
 using System.Drawing;
 
 using QuaveZa;
-using QuaveZa.Collection;
 using QuaveZa.Forms;
-using QuaveZa.Forms.Extension;
 using QuaveZa.IO;
 
 using Rekisa.Config;
 
-using RekisaLib.Collection;
-using RekisaLib.Config;
-using RekisaLib.Data;
 using RekisaLib.Diff;
-using RekisaLib.Enum;
 using RekisaLib.Utility;
 
 namespace Rekisa.Forms {

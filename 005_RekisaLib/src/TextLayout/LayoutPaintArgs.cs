@@ -4,11 +4,9 @@ using System.Drawing.Text;
 
 using QuaveZa;
 using QuaveZa.Text;
-using QuaveZa.GraphicsEx;
 
 using RekisaLib.Text;
 using RekisaLib.Diff;
-using RekisaLib.Config;
 
 namespace RekisaLib.TextLayout
 {

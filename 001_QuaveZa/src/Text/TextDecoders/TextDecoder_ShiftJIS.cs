@@ -1,7 +1,6 @@
 namespace QuaveZa.Text.TextDecoders
 {
     using System.Text;
-    using QuaveZa.Runtime.CompilerServices;
 
     [TextDecoder]
     public class TextDecoder_ShiftJIS : TextDecoder
