@@ -309,13 +309,13 @@ namespace Rekisa.Forms
             ////////////////////////////////////////////
 
             NativeMethod.ControlFP(
-                FPUState._EM_INEXACT |
-                FPUState._EM_UNDERFLOW |
-                FPUState._EM_OVERFLOW |
-                FPUState._EM_ZERODIVIDE |
-                FPUState._EM_INVALID |
-                FPUState._EM_DENORMAL, 
-                FPUState._EM_INVALID);
+                FPUState.EM_INEXACT |
+                FPUState.EM_UNDERFLOW |
+                FPUState.EM_OVERFLOW |
+                FPUState.EM_ZERODIVIDE |
+                FPUState.EM_INVALID |
+                FPUState.EM_DENORMAL, 
+                FPUState.EM_INVALID);
 
             // マネージャ作成
             dataManager = new DataManager();
