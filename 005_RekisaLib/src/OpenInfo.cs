@@ -132,7 +132,7 @@ namespace RekisaLib {
 				return y.Title.CompareTo(x.Title);
 			}
 		}
-		public enum SortType { Unknown, None, ModifyTime, ModifyTime_Reverse, Title, Title_Reverse }
+		public enum SortType { Unknown, None, ModifyTime, ModifyTime_Reverse, Title, Title_Reverse, Original, First = None, Last = Original }
 		public class SortGroup {
 			public SortGroup() { ItemGroups = new ItemGroup[] { }; SortType = SortType.None; }
 			public SortGroup(ItemGroup[] itemGroups, SortType sortType)

@@ -17,7 +17,7 @@ namespace QuaveZa.Forms
 		/// <summary>
 		/// レイアウトを設定するためのクラス
 		/// </summary>
-		public class LayoutData : DeepCloneable<LayoutNodeData>
+		public class LayoutData : DeepCloneable<LayoutData>
 		{
 			/// <summary>
 			/// レイアウトツリーのルート
@@ -149,7 +149,7 @@ namespace QuaveZa.Forms
 		/// <summary>
 		/// ウィンドウノードの基本構造
 		/// </summary>
-		public class WindowNodeData : DeepCloneable<LayoutNodeData>
+		public class WindowNodeData : DeepCloneable<WindowNodeData>
 		{
 			/// <summary>
 			/// 子ノード
@@ -192,7 +192,7 @@ namespace QuaveZa.Forms
 		/// <summary>
 		/// コントロールノードの構造体
 		/// </summary>
-		public class ControlNodeData : DeepCloneable<LayoutNodeData>
+		public class ControlNodeData : DeepCloneable<ControlNodeData>
 		{
 			/// <summary>
 			/// コントロールの名前

@@ -16,6 +16,10 @@ namespace QuaveZa.Forms.Chart
 		/// <summary>
 		/// 常に終点に合わせて拡大縮小を試みます。
 		/// </summary>
-		FixEnd
+		FixEnd,
+		/// <summary>
+		/// The view range stays as it is, so the scale follows the control's size.
+		/// </summary>
+		Free
 	};
 }
