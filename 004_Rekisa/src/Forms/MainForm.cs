@@ -1599,7 +1599,7 @@ namespace Rekisa.Forms
 				switch (filterIndex) {
 					case 1 :
 						ReportFileMaker maker = new ReportFileMaker(
-							dataManager, IntRange.FromBeginEnd(viewManager.ViewFirst, viewManager.ViewCount));
+							dataManager, new IntRange(viewManager.ViewFirst, viewManager.ViewCount));
 						using (TextWriter writer = new StreamWriter(outputFileDialog.FileName)) {
 							// This local config shadows the form's config field inside this case
 							// block.

@@ -197,17 +197,17 @@ namespace RekisaLib.TextLayout {
             for (int i = 0; i < n; i++) {
                 // Only blocks overlapping the clip region are drawn.
                 if (clip.Left <= blockPosList[i + 1] && blockPosList[i] <= clip.Right) {
-                    // The huge right and bottom edges stop the layout box from clipping or
-                    // wrapping the text.
-                    RectangleF outRect = RectangleF.FromLTRB(rect.Left + blockPosList[i], rect.Top, 1073741823f, 1073741823f);
+                    // Drawn at a point, so the text is neither clipped nor wrapped (libgdiplus
+                    // draws nothing into a layout box with huge edges).
+                    PointF outPos = new PointF(rect.Left + blockPosList[i], rect.Top);
                     string buf = text.Substring(i * TextBlockLength, TextBlockLength);
-                    g.DrawString(buf, font, brush, outRect, format);
+                    g.DrawString(buf, font, brush, outPos, format);
                 }
             }
             if (blockPosList[n] <= clip.Right) {
-                RectangleF outRect = RectangleF.FromLTRB(rect.Left + blockPosList[n], rect.Top, 1073741823f, 1073741823f);
+                PointF outPos = new PointF(rect.Left + blockPosList[n], rect.Top);
                 string buf = text.Substring(n * TextBlockLength);
-                g.DrawString(buf, font, brush, outRect, format);
+                g.DrawString(buf, font, brush, outPos, format);
             }
         }
 

@@ -23,7 +23,7 @@ namespace RekisaLib.Utility {
 		/// </summary>
 		public static string GetUserDirPath() {
 			// Settings are kept per Windows user name under the application's folder.
-			return Path.Combine(GetAppDirPath(), "config\\" + Environment.UserName);
+			return Path.Combine(GetAppDirPath(), "config", Environment.UserName);
 		}
 
 		/// <summary>
