@@ -225,6 +225,8 @@ namespace RekisaLib.Svn {
 			p.StartInfo.UseShellExecute				= false;
 			p.StartInfo.Verb						= "";
 			p.StartInfo.WindowStyle					= System.Diagnostics.ProcessWindowStyle.Hidden;
+			// GetInfo reads the English line heads (or the Japanese ones), whatever the user's locale.
+			p.StartInfo.EnvironmentVariables["LANGUAGE"]	= "en";
 			
 			// The path is quoted even when it has no spaces, so an empty or null path is passed as
 			// "".

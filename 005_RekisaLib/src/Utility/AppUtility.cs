@@ -30,7 +30,7 @@ namespace RekisaLib.Utility {
 		/// この実行ファイルのディレクトリのパスを返します。
 		/// </summary>
 		public static string GetAppDirPath() {
-			return Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location);
+			return AppDomain.CurrentDomain.BaseDirectory;
 		}
 
 		/// <summary>

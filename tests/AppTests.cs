@@ -1,0 +1,205 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.Drawing.Imaging;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using QuaveZa;
+using QuaveZa.Framework.AppServer;
+using Rekisa.Forms;
+using RekisaLib;
+using RekisaLib.Text;
+using Xunit;
+using Assert = Xunit.Assert;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Rekisa.Tests
+{
+	public class AppTests : IDisposable
+	{
+		readonly string folder = Path.Combine(Path.GetTempPath(), "rekisa-app-" + Guid.NewGuid().ToString("N"));
+
+		public AppTests()
+		{
+			Directory.CreateDirectory(this.folder);
+		}
+
+		public void Dispose()
+		{
+			try { Directory.Delete(this.folder, true); } catch (IOException) { }
+		}
+
+		string Write(string name, string text)
+		{
+			string path = Path.Combine(this.folder, name);
+			File.WriteAllText(path, text);
+			return path;
+		}
+
+		static T Field<T>(object owner, string name)
+		{
+			return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+		}
+
+		/// <summary>Opens the files in a MainForm as the program does, and waits until every diff in view is ready.</summary>
+		MainForm Open(params string[] args)
+		{
+			var form = new MainForm(new Program(), args);
+			MainView view = Field<MainView>(form, "mainView");
+			NativeTests.PumpUntil(() => view.Controls.OfType<DiffView>().Count(d => d.Visible && d.IsReady) == view.ViewManager.ViewCount - 1
+				&& view.ViewManager.ViewCount > 0, 15000);
+			return form;
+		}
+
+		[Fact]
+		public void TwoFilesShowTwoTextViewsAndTheirDiff()
+		{
+			string a = Write("a.txt", "same\nleft\nsame2\n"), b = Write("b.txt", "same\nright\nsame2\n");
+			using (MainForm form = Open("-ViewCount=2", a, b))
+			{
+				MainView view = Field<MainView>(form, "mainView");
+				Assert.Equal(2, view.Controls.OfType<TextView>().Count(t => t.Visible));
+				DiffView diff = view.Controls.OfType<DiffView>().Single(d => d.Visible);
+				Assert.True(diff.IsReady);
+				Assert.Equal("a.txt", diff.LeftTextView.TextItem.ShortTitle);
+				Assert.Equal("b.txt", diff.RightTextView.TextItem.ShortTitle);
+				form.Close();
+			}
+		}
+
+		[Fact]
+		public void FindNextMovesTheCaretToTheNextDifference()
+		{
+			string a = Write("a.txt", "1\n2\n3\nx\n5\n"), b = Write("b.txt", "1\n2\n3\ny\n5\n");
+			using (MainForm form = Open("-ViewCount=2", a, b))
+			{
+				MainView view = Field<MainView>(form, "mainView");
+				TextItem active = view.ViewManager.ActiveTextItem;
+				NativeTests.PumpUntil(() => view.Controls.OfType<TextView>().All(t => !t.Visible || t.IsReadyEx));
+				Assert.Equal(0, active.CaretState.CaretPos.Line);
+				view.Cmd_FindNext();
+				// The differing line is selected, with the caret at its end.
+				Assert.Equal(3, active.CaretState.Range.Begin.Line);
+				Assert.Equal(4, active.CaretState.CaretPos.Line);
+				form.Close();
+			}
+		}
+
+		[Fact]
+		public void PaintToFileWritesTheWholeTexts()
+		{
+			string a = Write("a.txt", "1\n2\n3\n"), b = Write("b.txt", "1\n2\n3\n4\n5\n6\n7\n");
+			using (MainForm form = Open("-ViewCount=2", a, b))
+			{
+				MainView view = Field<MainView>(form, "mainView");
+				NativeTests.PumpUntil(() => view.Controls.OfType<TextView>().All(t => !t.Visible || t.IsReady));
+				string png = Path.Combine(this.folder, "out.png");
+				view.PaintToFile(png, ImageFormat.Png, EmfType.EmfPlusOnly);
+				using (var image = Image.FromFile(png))
+				{
+					Assert.Equal(view.ClientSize.Width, image.Width);
+					// The longer text has 8 lines, the last one empty.
+					Assert.Equal(8 * view.DrawResource.Font.Height, image.Height);
+				}
+				form.Close();
+			}
+		}
+
+		[Fact]
+		public void TextReportCoversTheViewRangeOnly()
+		{
+			var data = new DataManager();
+			data.Start();
+			try
+			{
+				data.Insert(0, new[] {
+					new TextItem(new TextSource_String("a", "zero\n")),
+					new TextItem(new TextSource_String("b", "one\ncommon\n")),
+					new TextItem(new TextSource_String("c", "two\ncommon\n")) });
+				var writer = new StringWriter();
+				new ReportFileMaker(data, new IntRange(1, 2)).SaveFCTypeReport(writer, new ReportFileMaker.FCTypeReportConfig());
+				string report = writer.ToString();
+				Assert.Contains("one", report);
+				Assert.Contains("two", report);
+				Assert.DoesNotContain("zero", report);
+			}
+			finally
+			{
+				data.Dispose();
+			}
+		}
+
+		/// <summary>A copy of the program in its own folder, so it has its own server and settings.</summary>
+		string InstallProgram()
+		{
+			string bin = Path.Combine(this.folder, "bin");
+			Directory.CreateDirectory(bin);
+			string source = Path.GetDirectoryName(typeof(Program).Assembly.Location);
+			foreach (string file in Directory.GetFiles(source))
+			{
+				string name = Path.GetFileName(file);
+				if (name.StartsWith("Rekisa.exe") || name.EndsWith(".dll") || name.EndsWith(".dll.config") || name.EndsWith(".so"))
+				{
+					File.Copy(file, Path.Combine(bin, name));
+				}
+			}
+			return Path.Combine(bin, "Rekisa.exe");
+		}
+
+		Process Start(string exe, params string[] args)
+		{
+			var info = new ProcessStartInfo("mono", "\"" + exe + "\" " + string.Join(" ", args.Select(a => "\"" + a + "\"")));
+			info.UseShellExecute = false;
+			info.WorkingDirectory = this.folder;
+			return Process.Start(info);
+		}
+
+		[Fact]
+		public void SecondStartHandsItsCommandLineToTheServerAndExitEndsIt()
+		{
+			string exe = InstallProgram();
+			Write("a.txt", "a\n");
+			Write("b.txt", "b\n");
+			Write("c.txt", "c\n");
+			Write("d.txt", "d\n");
+			string[] before = Directory.GetFiles(Path.GetTempPath(), "*_server.lock");
+			using (Process server = Start(exe, "a.txt", "b.txt"))
+			{
+				// The server's lock is the new lock file; another process can't take it while the server runs.
+				string lockFile = null;
+				var watch = Stopwatch.StartNew();
+				while (lockFile == null && watch.ElapsedMilliseconds < 20000)
+				{
+					System.Threading.Thread.Sleep(100);
+					lockFile = Directory.GetFiles(Path.GetTempPath(), "*_server.lock").Except(before).FirstOrDefault();
+				}
+				Assert.NotNull(lockFile);
+				var mutex = new MutexEx(Path.GetFileNameWithoutExtension(lockFile));
+				Assert.False(mutex.TryLock());
+
+				using (Process second = Start(exe, "c.txt", "d.txt"))
+				{
+					Assert.True(second.WaitForExit(20000));
+					Assert.Equal(0, second.ExitCode);
+				}
+				Assert.False(server.HasExited);
+
+				using (Process exit = Start(exe, "-Exit"))
+				{
+					Assert.True(exit.WaitForExit(30000));
+				}
+				Assert.True(server.WaitForExit(30000));
+				Assert.True(mutex.TryLock());
+				mutex.Unlock();
+			}
+
+			// Each window saved what it showed into the history as it closed: the server's own and the handed-over one.
+			string history = File.ReadAllText(Directory.GetFiles(Path.Combine(this.folder, "bin", "config"), "histories.xml", SearchOption.AllDirectories).Single());
+			Assert.Contains("a.txt", history);
+			Assert.Contains("c.txt", history);
+		}
+	}
+}
