@@ -407,7 +407,7 @@ namespace RekisaLib
 					TextItem other = this.dataManager.GetTextItem( neighbour );
 					TextDiff diff = this.dataManager.GetDiffItem( Math.Min( state.Index, neighbour ) );
 					if( !item.IsReady || !other.IsReady || !diff.IsReady ) {
-						this.WaitFor( state, neighbour, item, other, diff );
+						this.WaitFor( state, neighbour, new object[] { item, other, diff }, SearchState.ReadyBits( item, other, diff ) );
 						return;
 					}
 					TextRange range = state.Next ? diff.LeftToRight( state.Range ) : diff.RightToLeft( state.Range );
@@ -426,6 +426,7 @@ namespace RekisaLib
 				TextDiff left = this.dataManager.GetDiffItemEx( state.Index - 1 );
 				TextDiff right = this.dataManager.GetDiffItemEx( state.Index );
 				CaretState caret;
+				int ready = SearchState.ReadyBits( item, left, right );
 				FindResult result = state.Next
 					? state.Finder.FindNext( item, left, right, state.FromEdge, out caret )
 					: state.Finder.FindPrev( item, left, right, state.FromEdge, out caret );
@@ -441,7 +442,7 @@ namespace RekisaLib
 					state.FromEdge = true;
 					continue;
 				case FindResult.NotReady:
-					this.WaitFor( state, state.Index, item, left, right );
+					this.WaitFor( state, state.Index, new object[] { item, left, right }, ready );
 					return;
 				default:
 					this.EndSearch();
@@ -451,11 +452,11 @@ namespace RekisaLib
 		}
 
 		/// <summary>Brings the data into view, so DataManager readies it, and retries when it is ready.</summary>
-		void WaitFor( SearchState state, int index, TextItem item, object a, object b )
+		void WaitFor( SearchState state, int index, object[] waited, int readyBefore )
 		{
 			if( index < this.viewFirst || this.viewFirst + this.viewCount <= index ) this.ShowData( index );
 			if( this.search != state ) return;
-			state.Hook( item, a, b );
+			state.Hook( waited, readyBefore );
 			if( !state.Notified ) {
 				state.Notified = true;
 				if( this.SearchStateChanged != null ) this.SearchStateChanged();
@@ -493,8 +494,7 @@ namespace RekisaLib
 			public TextRange Range;
 			public bool Notified;
 			public NoParamMethod Retry;
-			TextItem item;
-			TextDiff[] diffs = new TextDiff[0];
+			object[] waited = new object[0];
 
 			public SearchState( Finder finder, bool next, int index )
 			{
@@ -503,28 +503,36 @@ namespace RekisaLib
 				this.Index = index;
 			}
 
-			public void Hook( TextItem item, object a, object b )
+			/// <summary>Which of the texts and diffs (null for none) are ready, one bit each.</summary>
+			public static int ReadyBits( params object[] waited )
 			{
-				this.item = item;
-				item.ReadyTextEvent += this.OnReady;
-				this.diffs = new TextDiff[] { a as TextDiff, b as TextDiff };
-				foreach( TextDiff diff in this.diffs ) if( diff != null ) diff.ReadyDiffEvent += this.OnReady;
-				var other = a as TextItem;
-				if( other != null && other != item ) other.ReadyTextEvent += this.OnReady;
-				this.other = other;
-				// What became ready before the hooks were set is retried at once.
-				if( item.IsReady && ( other == null || other.IsReady ) && Array.TrueForAll( this.diffs, d => d == null || d.IsReady ) ) this.Retry();
+				int bits = 0;
+				for( int i = 0; i < waited.Length; i++ ) {
+					var item = waited[i] as TextItem;
+					var diff = waited[i] as TextDiff;
+					if( ( item != null && item.IsReady ) || ( diff != null && diff.IsReady ) ) bits |= 1 << i;
+				}
+				return bits;
 			}
-			TextItem other;
+
+			/// <summary>Retries when any of them becomes ready, or at once if one did since readyBefore.</summary>
+			public void Hook( object[] waited, int readyBefore )
+			{
+				this.waited = waited;
+				foreach( object o in waited ) {
+					if( o is TextItem ) ( (TextItem)o ).ReadyTextEvent += this.OnReady;
+					if( o is TextDiff ) ( (TextDiff)o ).ReadyDiffEvent += this.OnReady;
+				}
+				if( ReadyBits( waited ) != readyBefore ) this.Retry();
+			}
 
 			public void Unhook()
 			{
-				if( this.item != null ) this.item.ReadyTextEvent -= this.OnReady;
-				if( this.other != null ) this.other.ReadyTextEvent -= this.OnReady;
-				foreach( TextDiff diff in this.diffs ) if( diff != null ) diff.ReadyDiffEvent -= this.OnReady;
-				this.item = null;
-				this.other = null;
-				this.diffs = new TextDiff[0];
+				foreach( object o in this.waited ) {
+					if( o is TextItem ) ( (TextItem)o ).ReadyTextEvent -= this.OnReady;
+					if( o is TextDiff ) ( (TextDiff)o ).ReadyDiffEvent -= this.OnReady;
+				}
+				this.waited = new object[0];
 			}
 
 			void OnReady( object sender, EventArgs e )

@@ -305,6 +305,11 @@ namespace Rekisa.Forms
             // The form is shown before the managers and views exist, so anything that runs during
             // Show must not touch those fields.
             Show();
+            // Mono scales a form by its font when it is first shown (AutoScaleBaseSize), so the
+            // saved size is set again, or the window would grow on every start.
+            if (winSize.Width != -0x7ffffffe) {
+                if (winPos.X == -0x7ffffffe) { ClientSize = winSize; } else { Size = winSize; }
+            }
 
             ////////////////////////////////////////////
 
