@@ -109,6 +109,35 @@ namespace Rekisa.Tests
 		}
 
 		[Fact]
+		public void SettingsDialogOkSavesTheProgramWideSettings()
+		{
+			string a = Write("a.txt", "x\n"), b = Write("b.txt", "y\n");
+			using (MainForm form = Open(a, b))
+			{
+				var program = Field<Program>(form, "program");
+				var dialog = new ConfigForm(program, Field<MainView>(form, "mainView"), Field<OutlineView>(form, "outlineView"),
+					Field<Config.AppConfig>(form, "config"), Field<MainMenu>(form, "mainMenu"));
+				dialog.Show();
+				var view = Field<QuaveZa.Forms.AppServerConfigView>(dialog, "appServerConfigView");
+				view.Value = new AppServerConfig { ExitMode = AppServer_ExitMode.ExitDelay, ExitDelay = TimeSpan.FromSeconds(12) };
+				Field<Button>(dialog, "button_OK").PerformClick();
+				dialog.Close();
+				try
+				{
+					Assert.Equal(AppServer_ExitMode.ExitDelay, program.Config.AppServer.ExitMode);
+					AppServerConfig saved = RekisaConfig.Load().AppServer;
+					Assert.Equal(AppServer_ExitMode.ExitDelay, saved.ExitMode);
+					Assert.Equal(TimeSpan.FromSeconds(12), saved.ExitDelay);
+				}
+				finally
+				{
+					File.Delete(RekisaConfig.ConfigFilePath);
+				}
+				form.Close();
+			}
+		}
+
+		[Fact]
 		public void TextReportCoversTheViewRangeOnly()
 		{
 			var data = new DataManager();
