@@ -106,14 +106,24 @@ namespace Rekisa.Tests
 		public void RemovingAndReloadingRefreshTheSlots()
 		{
 			this.manager.Insert(0, new[] { Text("a", "1"), Text("b", "2"), Text("c", "3") });
+			this.manager.MoveViewRange(1);
 			this.manager.SetActiveView(1);
-			this.data.Remove(0, 1);
-			AssertSlotsFollowData();
-			Assert.Equal("b", this.manager.ActiveTextItem.Title);
 			TextDiff old = this.managerEx.GetDiffItem(0);
-			this.data.Reload(0, 2);
+
+			// A reloaded text is released and loaded again: its view is disabled and enabled anew,
+			// while the range and the active text stay.
+			this.log.Clear();
+			this.data.Reload(2, 1);
+			Assert.Contains("T-1", this.log);
+			Assert.Equal("T+1:c", this.log.Last(e => e.StartsWith("T+")));
+			Assert.Equal(1, this.manager.ViewFirst);
+			Assert.Equal("c", this.manager.ActiveTextItem.Title);
 			Assert.NotSame(old, this.managerEx.GetDiffItem(0));
 			AssertSlotsFollowData();
+
+			this.data.Remove(0, 1);
+			AssertSlotsFollowData();
+			Assert.Equal("c", this.manager.ActiveTextItem.Title);
 			this.data.Remove(0, 2);
 			Assert.Equal(0, this.manager.ViewCount);
 			Assert.Equal(-1, this.manager.ActiveViewIndex);

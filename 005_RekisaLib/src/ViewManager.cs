@@ -57,17 +57,23 @@ namespace RekisaLib
 		}
 
 		/// <summary>
-		/// Empties every slot (ViewCount becomes 0) and unhooks from the DataManager.
+		/// Empties every slot (ViewCount becomes 0) and unhooks from the DataManager, raising no
+		/// events: the views are being torn down too.
 		/// </summary>
 		public void Dispose()
 		{
-			this.FindStop();
+			if( this.search != null ) this.search.Unhook();
+			this.search = null;
 			this.dataManager.AfterInsert -= this.dataManager_Modified;
 			this.dataManager.AfterRemove -= this.dataManager_Modified;
 			this.dataManager.BeforeReload -= this.dataManager_BeforeReload;
 			this.dataManager.AfterReload -= this.dataManager_AfterReload;
-			this.disposed = true;
-			this.Update();
+			if( this.activeItem != null ) this.activeItem.CaretStateChanged -= this.activeItem_CaretStateChanged;
+			this.activeItem = null;
+			this.activeViewIndex = -1;
+			this.viewCount = 0;
+			this.textSlots = new TextItem[0];
+			this.diffSlots = new TextDiff[0];
 			this.caretManager.CaretSyncFinished -= this.caretManager_CaretSyncFinished;
 			this.caretManager.Dispose();
 		}
@@ -204,18 +210,25 @@ namespace RekisaLib
 
 		void dataManager_Modified( int index, int length )
 		{
-			if( this.reloading == 0 ) this.Update();
+			this.Update();
 		}
 
+		/// <summary>
+		/// A reload removes the texts (releasing them) and inserts them again, so their views are
+		/// disabled and enabled anew; the range and the active text are put back afterwards.
+		/// </summary>
 		void dataManager_BeforeReload( int index, int length )
 		{
-			this.reloading++;
+			this.reloadFirst = this.viewFirst;
+			this.reloadActive = this.activeItem;
 		}
 
 		void dataManager_AfterReload( int index, int length )
 		{
-			this.reloading--;
+			this.viewFirst = this.reloadFirst;
 			this.Update();
+			int active = Array.IndexOf( this.textSlots, this.reloadActive, 0, this.viewCount );
+			if( active != -1 ) this.SetActive( this.reloadActive, active );
 		}
 
 		/// <summary>
@@ -224,7 +237,7 @@ namespace RekisaLib
 		/// </summary>
 		void Update()
 		{
-			int dataCount = this.disposed ? 0 : this.dataManager.Count;
+			int dataCount = this.dataManager.Count;
 			int count = Math.Min( this.viewCountMax, dataCount );
 			this.viewFirst = Math.Max( 0, Math.Min( dataCount - count, this.viewFirst ) );
 
@@ -555,8 +568,8 @@ namespace RekisaLib
 		TextItem activeItem;
 		TextItem activeItemNotified;
 		int colorIndexEnd = 1;
-		int reloading;
-		bool disposed;
+		int reloadFirst;
+		TextItem reloadActive;
 		SearchState search;
 	}
 }
