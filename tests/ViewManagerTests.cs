@@ -163,6 +163,21 @@ namespace Rekisa.Tests
 		}
 
 		[Fact]
+		public void CaretOfTheActiveTextIsSyncedToItsNeighbours()
+		{
+			this.manager.ViewCountMax = 3;
+			this.manager.Insert(0, new[] { Text("a", "a\nb\nc\n"), Text("b", "x\na\nb\nc\n"), Text("c", "b\nc\n") });
+			Assert.True(this.sync.PumpUntil(() => this.managerEx.GetDiffItem(0).IsReady && this.managerEx.GetDiffItem(1).IsReady));
+			int finished = 0;
+			this.manager.CaretSyncFinished += () => finished++;
+			this.manager.SetActiveView(1);
+			this.manager.ActiveTextItem.CaretState = new CaretState(new TextPosEx(2, 0, 0));
+			Assert.True(this.sync.PumpUntil(() => finished > 0));
+			Assert.Equal(1, this.data.GetTextItem(0).CaretState.CaretPos.Line);
+			Assert.Equal(0, this.data.GetTextItem(2).CaretState.CaretPos.Line);
+		}
+
+		[Fact]
 		public void ArgumentParserReadsOptionsAndFiles()
 		{
 			var parser = new ArgumentParser(
