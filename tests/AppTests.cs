@@ -49,7 +49,7 @@ namespace Rekisa.Tests
 		{
 			var form = new MainForm(new Program(), args);
 			MainView view = Field<MainView>(form, "mainView");
-			NativeTests.PumpUntil(() => view.Controls.OfType<DiffView>().Count(d => d.Visible && d.IsReady) == view.ViewManager.ViewCount - 1
+			TestSupport.PumpUntil(() => view.Controls.OfType<DiffView>().Count(d => d.Visible && d.IsReady) == view.ViewManager.ViewCount - 1
 				&& view.ViewManager.ViewCount > 0, 15000);
 			return form;
 		}
@@ -78,7 +78,7 @@ namespace Rekisa.Tests
 			{
 				MainView view = Field<MainView>(form, "mainView");
 				TextItem active = view.ViewManager.ActiveTextItem;
-				NativeTests.PumpUntil(() => view.Controls.OfType<TextView>().All(t => !t.Visible || t.IsReadyEx));
+				TestSupport.PumpUntil(() => view.Controls.OfType<TextView>().All(t => !t.Visible || t.IsReadyEx));
 				Assert.Equal(0, active.CaretState.CaretPos.Line);
 				view.Cmd_FindNext();
 				// The differing line is selected, with the caret at its end.
@@ -95,7 +95,7 @@ namespace Rekisa.Tests
 			using (MainForm form = Open("-ViewCount=2", a, b))
 			{
 				MainView view = Field<MainView>(form, "mainView");
-				NativeTests.PumpUntil(() => view.Controls.OfType<TextView>().All(t => !t.Visible || t.IsReady));
+				TestSupport.PumpUntil(() => view.Controls.OfType<TextView>().All(t => !t.Visible || t.IsReady));
 				string png = Path.Combine(this.folder, "out.png");
 				view.PaintToFile(png, ImageFormat.Png, EmfType.EmfPlusOnly);
 				using (var image = Image.FromFile(png))

@@ -40,7 +40,7 @@ namespace Rekisa.Tests
 				form.Show();
 				chart.XAxis.ViewRange = new QuaveZa.FloatRange(0, 150);
 				chart.YAxis.ViewRange = new QuaveZa.FloatRange(-5, 40);
-				NativeTests.PumpUntil(() => false, 300);
+				TestSupport.PumpUntil(() => false, 300);
 
 				using (var bitmap = new Bitmap(chart.Width, chart.Height))
 				{
@@ -82,7 +82,7 @@ namespace Rekisa.Tests
 				form.Controls.Add(layout);
 				form.Show();
 				layout.TreeLayoutData = SplitWithFloating();
-				NativeTests.PumpUntil(() => false, 200);
+				TestSupport.PumpUntil(() => false, 200);
 
 				Assert.IsType<TreeLayoutWindow>(controls[2].Parent);
 				Assert.True(controls[2].Parent.Visible);

@@ -51,4 +51,18 @@ namespace Rekisa.Tests
 			return done();
 		}
 	}
+
+	static class TestSupport
+	{
+		/// <summary>Runs the form message loop until done() or the time limit.</summary>
+		internal static void PumpUntil(Func<bool> done, int milliseconds = 3000)
+		{
+			var watch = Stopwatch.StartNew();
+			while (!done() && watch.ElapsedMilliseconds < milliseconds)
+			{
+				Application.DoEvents();
+				Thread.Sleep(10);
+			}
+		}
+	}
 }

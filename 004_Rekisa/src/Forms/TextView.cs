@@ -36,6 +36,8 @@ namespace Rekisa.Forms
 				caretVisible = false;
 				savedCaretPos = -1;
 				Parent = parent;
+				// Mono focuses a clicked selectable control; the keys are handled by the TextView.
+				SetStyle(ControlStyles.Selectable, false);
 			}
 
 			public TextView ParentView
@@ -1980,6 +1982,16 @@ namespace Rekisa.Forms
 			}
 		}
 
+		protected override void OnGotFocus(EventArgs e)
+		{
+			base.OnGotFocus(e);
+			// Mono raises Enter before the view has the focus, when the caret can't be placed yet.
+			if(IsReady)
+			{
+				clientControl.UpdateResource();
+			}
+		}
+
 		protected override void OnLeave(EventArgs e)
 		{
 			if(IsReady)
@@ -2272,6 +2284,8 @@ namespace Rekisa.Forms
 		private void QuerySetActive()
 		{
 			ParentView.SetActiveView(this);
+			// An already active view gets the focus back too, so the keys reach OnKeyDown.
+			Focus();
 		}
 
 		static TextView()
