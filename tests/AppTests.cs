@@ -70,10 +70,15 @@ namespace Rekisa.Tests
 			}
 		}
 
-		[Fact]
-		public void FindNextMovesTheCaretToTheNextDifference()
+		static string Lines(int from, int to, string prefix = "line ")
 		{
-			string a = Write("a.txt", "1\n2\n3\nx\n5\n"), b = Write("b.txt", "1\n2\n3\ny\n5\n");
+			return string.Concat(Enumerable.Range(from, to - from + 1).Select(i => prefix + i + "\n"));
+		}
+
+		[Fact]
+		public void FindNextMovesTheCaretToTheNextDifferenceAndIntoView()
+		{
+			string a = Write("a.txt", Lines(1, 120)), b = Write("b.txt", Lines(1, 99) + "changed\n" + Lines(101, 110));
 			using (MainForm form = Open("-ViewCount=2", a, b))
 			{
 				MainView view = Field<MainView>(form, "mainView");
@@ -82,8 +87,12 @@ namespace Rekisa.Tests
 				Assert.Equal(0, active.CaretState.CaretPos.Line);
 				view.Cmd_FindNext();
 				// The differing line is selected, with the caret at its end.
-				Assert.Equal(3, active.CaretState.Range.Begin.Line);
-				Assert.Equal(4, active.CaretState.CaretPos.Line);
+				Assert.Equal(99, active.CaretState.Range.Begin.Line);
+				Assert.Equal(100, active.CaretState.CaretPos.Line);
+				// The active view scrolls to its caret.
+				TextView activeView = view.Controls.OfType<TextView>().Single(t => t.TextItem == active);
+				TestSupport.PumpUntil(() => activeView.ViewRange.Contains(100));
+				Assert.True(activeView.ViewRange.Contains(100));
 				form.Close();
 			}
 		}

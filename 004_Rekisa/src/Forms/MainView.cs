@@ -402,9 +402,13 @@ namespace Rekisa.Forms
 			if( newIndex != -1 && !this.textViews[newIndex].Focused ) this.textViews[newIndex].Focus();
 		}
 
+		/// <summary>A caret move brings the active view to its caret, then the neighbours follow.</summary>
 		void manager_CaretSyncFinished()
 		{
-			if( this.autoCaretSync ) this.UpdateSyncVScroll();
+			if( !this.autoCaretSync ) return;
+			int active = this.manager.ActiveViewIndex;
+			if( active != -1 ) this.textViews[active].Scroll_ToCaret();
+			this.UpdateSyncVScroll();
 		}
 
 		void manager_WorkFinished()
