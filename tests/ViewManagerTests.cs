@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using QuaveZa.Text;
 using Rekisa.Config;
@@ -185,10 +186,12 @@ namespace Rekisa.Tests
 				null, null, null, new InputFilter[0]);
 			OpenInfo info = parser.OpenInfo;
 			Assert.Equal(OpenInfo.SortType.Title_Reverse, info.Groups[0].SortType);
-			Assert.Equal(new[] { "a.txt", "b.txt" }, info.Groups[0].ItemGroups.Select(g => g.Path));
+			// Files are kept relative to the folder of the command line, as the current folder changes with the next one.
+			string folder = Environment.CurrentDirectory;
+			Assert.Equal(new[] { Path.Combine(folder, "a.txt"), Path.Combine(folder, "b.txt") }, info.Groups[0].ItemGroups.Select(g => g.Path));
 			Assert.Equal(new[] { "UTF-8" }, info.Groups[0].ItemGroups[0].EncodingList);
 			Assert.Equal(2, info.CaretPos.Line);
-			Assert.Equal("b.txt", info.ActiveFileId);
+			Assert.Equal(Path.Combine(folder, "b.txt"), info.ActiveFileId);
 
 			// Every sort name between First and Last is accepted, Original included.
 			var original = new ArgumentParser(new[] { "-Sort=Original", "x" }, null, null, null, new InputFilter[0]);

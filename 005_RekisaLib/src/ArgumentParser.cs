@@ -135,7 +135,7 @@ namespace RekisaLib
 
                 if (arg.StartsWith("-ActiveFile="))
                 {
-                    this.activeFileId = arg.Substring(12);
+                    this.activeFileId = FullPath(arg.Substring(12));
                     return;
                 }
                 if (arg.StartsWith("-X="))
@@ -199,10 +199,19 @@ namespace RekisaLib
 
                 // Each file records the encoding and filter settings in effect at this moment. The
                 // title applies to this one file only.
-                itemGroups.Add(new OpenInfo.ItemGroup(arg, encodingList, inputFilterName, compareFilterName, nextTitle));
+                itemGroups.Add(new OpenInfo.ItemGroup(FullPath(arg), encodingList, inputFilterName, compareFilterName, nextTitle));
                 nextTitle = null;
 
             }
+        }
+
+        /// <summary>
+        /// A file is taken relative to the current folder, which is the folder of this command line;
+        /// a Subversion item stays as it is.
+        /// </summary>
+        private static String FullPath(String arg)
+        {
+            return arg.StartsWith("Subversion:") ? arg : System.IO.Path.Combine(Environment.CurrentDirectory, arg);
         }
 
         private String FindInputFilter(String filterName)
