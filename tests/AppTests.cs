@@ -170,6 +170,32 @@ namespace Rekisa.Tests
 			}
 		}
 
+		[Fact]
+		public void TextReportListsEachTextsOwnLinesOfEveryBlock()
+		{
+			var data = new DataManager();
+			data.Start();
+			try
+			{
+				// b inserts N1-N3 and changes L8; c deletes L4 of b.
+				string b = "N1\nN2\nN3\n" + Lines(1, 7, "L") + "CHANGED\nL9\nL10\n";
+				data.Insert(0, new[] {
+					new TextItem(new TextSource_String("a", Lines(1, 10, "L"))),
+					new TextItem(new TextSource_String("b", b)),
+					new TextItem(new TextSource_String("c", b.Replace("L4\n", ""))) });
+				var writer = new StringWriter();
+				new ReportFileMaker(data, new IntRange(0, 3)).SaveFCTypeReport(writer, new ReportFileMaker.FCTypeReportConfig());
+				string expected = "**** a:0\n**** b:0\nN1\nN2\nN3\n**** c:0\nN1\nN2\nN3\n****\n\n"
+					+ "**** a:3\nL4\n**** b:6\nL4\n**** c:6\n****\n\n"
+					+ "**** a:7\nL8\n**** b:10\nCHANGED\n**** c:9\nCHANGED\n****\n\n";
+				Assert.Equal(expected, writer.ToString().Replace("\r\n", "\n"));
+			}
+			finally
+			{
+				data.Dispose();
+			}
+		}
+
 		/// <summary>A copy of the program in its own folder, so it has its own server and settings.</summary>
 		string InstallProgram()
 		{

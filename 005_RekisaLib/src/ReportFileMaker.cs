@@ -44,7 +44,8 @@ namespace RekisaLib
 
                     // Each diff group becomes one line range per text, then is padded with context
                     // lines.
-                    list.Add(ExpandRanges(MakeRanges(compIndex, linesLeft), config.PaddingLineCount));
+                    IntRange linesRight = IntRange.FromBeginEnd(diffItem.RightInfo.ToDiffLine(diffIndex), diffItem.RightInfo.ToLine(diffIndex + 1));
+                    list.Add(ExpandRanges(MakeRanges(compIndex, linesLeft, linesRight), config.PaddingLineCount));
                 }
             }
 
@@ -80,26 +81,27 @@ namespace RekisaLib
         }
 
         /// <summary>
-        /// Starting from the range in text index, carries the range to the neighbouring texts
-        /// through each pairwise diff, in both directions.
+        /// Starting from the ranges of the diff group in texts index and index + 1, carries them
+        /// to the texts further left and right through each pairwise diff.
         /// </summary>
-        private IntRange[] MakeRanges(int index, IntRange lineRange)
+        private IntRange[] MakeRanges(int index, IntRange lineRange, IntRange rightLineRange)
         {
             IntRange[] array = new IntRange[ItemRange.Length];
 
             array[index] = lineRange;
+            array[index + 1] = rightLineRange;
 
             for (int compIndex = index; compIndex > 0; compIndex--)
             {
                 array[compIndex - 1] = IntRange.FromBeginEnd(
-                    GetDiffItem(compIndex).RightToLeft(array[compIndex].Index),
-                    GetDiffItem(compIndex).RightToLeft(array[compIndex].End));
+                    GetDiffItem(compIndex - 1).RightToLeft(array[compIndex].Index),
+                    GetDiffItem(compIndex - 1).RightToLeft(array[compIndex].End));
             }
-            for (int compIndex = index + 1; compIndex < ItemRange.Length; compIndex++)
+            for (int compIndex = index + 2; compIndex < ItemRange.Length; compIndex++)
             {
                 array[compIndex] = IntRange.FromBeginEnd(
-                    GetDiffItem(compIndex - 1).RightToLeft(array[compIndex - 1].Index),
-                    GetDiffItem(compIndex - 1).RightToLeft(array[compIndex - 1].End));
+                    GetDiffItem(compIndex - 1).LeftToRight(array[compIndex - 1].Index),
+                    GetDiffItem(compIndex - 1).LeftToRight(array[compIndex - 1].End));
             }
 
             return array;
