@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 using QuaveZa.Text;
 using Rekisa.Config;
 using RekisaLib;
@@ -176,6 +177,29 @@ namespace Rekisa.Tests
 			Assert.True(this.sync.PumpUntil(() => finished > 0));
 			Assert.Equal(1, this.data.GetTextItem(0).CaretState.CaretPos.Line);
 			Assert.Equal(0, this.data.GetTextItem(2).CaretState.CaretPos.Line);
+		}
+
+		[Theory]
+		[InlineData("ISO-2022-JP")]
+		[InlineData("UTF-16")]
+		public void FileTextsDecodeWholeWithTheDetectedOrGivenEncoding(string name)
+		{
+			Encoding encoding = Encoding.GetEncoding(name);
+			string text = string.Concat(Enumerable.Range(1, 40).Select(i => "差分の表示を確認します、" + i + "行目です。\n"));
+			string path = Path.GetTempFileName();
+			try
+			{
+				// The byte order mark, where the encoding has one, is not part of the text.
+				File.WriteAllBytes(path, encoding.GetPreamble().Concat(encoding.GetBytes(text)).ToArray());
+				var auto = new TextSource_File(path);
+				Assert.Equal(text, auto.Text);
+				Assert.Equal(encoding.CodePage, auto.Encoding.CodePage);
+				Assert.Equal(text, new TextSource_File(path, new[] { encoding }).Text);
+			}
+			finally
+			{
+				File.Delete(path);
+			}
 		}
 
 		[Fact]

@@ -229,23 +229,43 @@ namespace RekisaLib.Text
 		string Read_OneEncoding(Stream stream)
 		{
 			// BOM detection is off, so the given encoding is always used as it is.
-			StreamReader reader = new StreamReader(stream, this.encoding, false);
-			
-			return reader.ReadToEnd();
+			return Decode(ReadAllBytes(stream), this.encoding);
+		}
+		
+		static byte[] ReadAllBytes(Stream stream)
+		{
+			MemoryStream memory = new MemoryStream();
+			stream.CopyTo(memory);
+			return memory.ToArray();
+		}
+		
+		/// <summary>
+		/// Decodes the whole text in one call (Mono's ISO-2022-JP decoder loses its shift state
+		/// between calls); the encoding's own byte order mark is skipped, as StreamReader does.
+		/// </summary>
+		static string Decode(byte[] bytes, Encoding encoding)
+		{
+			byte[] preamble = encoding.GetPreamble();
+			int skip = preamble.Length;
+			for (int i = 0; i < preamble.Length && skip != 0; ++i) {
+				if (i >= bytes.Length || bytes[i] != preamble[i]) skip = 0;
+			}
+			return encoding.GetString(bytes, skip, bytes.Length - skip);
 		}
 		
 		string Read_MultiEncoding(Stream stream)
 		{
 			// Detection also records the tied first candidates and the next-best encodings, which
 			// are kept for switching later.
+			byte[] bytes = ReadAllBytes(stream);
 			QuaveZa.Text.AutoTextDecoder tryReader = new QuaveZa.Text.AutoTextDecoder(this.tryEncodingList, new EncodingStatistics(true));
-			AutoTextDecoder.Result readResult = tryReader.Decode(stream);
+			AutoTextDecoder.Result readResult = tryReader.Decode(new MemoryStream(bytes));
 			
 			firstEncodingList = new Encoding[readResult.FirstDecoders.Length];
 			firstTextList = new WeakReference[readResult.FirstDecoders.Length];
 			// The first candidate's text is held in a local so it cannot be collected before it is
 			// returned.
-			string text = readResult.FirstDecoder.Text;
+			string text = Decode(bytes, readResult.FirstDecoder.Encoding);
 			for (int i = 0; i < firstEncodingList.Length; ++i) {
 				firstEncodingList[i] = readResult.FirstDecoders[i].Encoding;
 				if (i == 0) {
@@ -253,7 +273,7 @@ namespace RekisaLib.Text
 					// string only if it has not been collected yet.
 					this.firstTextList[i] = new WeakReference(text);
 				} else {
-					this.firstTextList[i] = new WeakReference(readResult.FirstDecoders[i].Text);
+					this.firstTextList[i] = new WeakReference(Decode(bytes, firstEncodingList[i]));
 				}
 			}
 			// Fixing the encoding here means later reads go through Read_OneEncoding.
