@@ -86,6 +86,24 @@ namespace Rekisa.Tests
 		}
 
 		[Fact]
+		public void OpenInfoInsertsAtTheActiveViewOfTheMovedRange()
+		{
+			this.manager.Insert(0, new[] { Text("a", "1"), Text("b", "2"), Text("c", "3"), Text("d", "4") });
+			this.manager.MoveViewRange(1);
+			this.manager.SetActiveView(1);
+			string path = Path.GetTempFileName();
+			try
+			{
+				new OpenInfo(path, new[] { "UTF-8" }, null, null, "new").Open(this.manager, new InputFilter[0]);
+				Assert.Equal(new[] { "a", "b", "new", "c", "d" }, Enumerable.Range(0, this.data.Count).Select(i => this.data.GetTextItem(i).Title));
+			}
+			finally
+			{
+				File.Delete(path);
+			}
+		}
+
+		[Fact]
 		public void MoveViewRangeClampsWithoutOverflow()
 		{
 			this.manager.Insert(0, new[] { Text("a", "1"), Text("b", "2"), Text("c", "3"), Text("d", "4") });

@@ -50,9 +50,9 @@ namespace RekisaLib {
 			if (ViewCount != 0) {
 				manager.ViewCountMax = ViewCount;
 			}
-			// New items go at the active view, or at the front when there is none (negative
-			// index).
-			int insIndex = Math.Max(manager.ActiveViewIndex, 0);
+			// New items go at the active view, or at the first shown view when there is none
+			// (negative index); the view index counts from the first shown text.
+			int insIndex = manager.ViewFirst + Math.Max(manager.ActiveViewIndex, 0);
 			for (int i = 0; i < Groups.Length; i++) {
 				TextItem[] items = Groups[i].GetTextItems(filterList);
 				manager.DataManager.Insert(insIndex, items);
