@@ -34,12 +34,16 @@ namespace Rekisa.Tests
 			using (var writer = new RtfWriter(output, header))
 			{
 				writer.WriteText("a{b}\\c\r\nd");
+				// A space after a control word is kept: the delimiting space comes before it.
+				writer.WriteControlWord("b", false);
+				writer.WriteText(" after");
 			}
 			string rtf = output.ToString();
 			Assert.StartsWith("{\\rtf1", rtf);
 			Assert.EndsWith("}", rtf);
 			Assert.Contains("{\\fonttbl", rtf);
 			Assert.Contains("a\\{b\\}\\\\c\\line", rtf);
+			Assert.Contains("\\b0  after", rtf);
 		}
 
 		[Fact]
@@ -52,6 +56,24 @@ namespace Rekisa.Tests
 			int[] order = GraphAlgorithm.TopologicalSort(groups, null);
 			Assert.True(Array.IndexOf(order, 0) < Array.IndexOf(order, 1));
 			Assert.True(Array.IndexOf(order, 2) < Array.IndexOf(order, 3));
+		}
+
+		[Fact]
+		public void GraphAlgorithmGroupsAComponentThatLinksToItselfWhileMerging()
+		{
+			var arcs = new[] { new Arc<int>(2, 1), new Arc<int>(2, 3), new Arc<int>(3, 1), new Arc<int>(3, 2) };
+			Vertex<int[]>[] groups = GraphAlgorithm.GroupByStrongComponent(new[] { 1, 2, 3 }, arcs);
+			Assert.Equal(new[] { "1", "2,3" }, groups.Select(g => string.Join(",", g.Value.OrderBy(v => v))).OrderBy(v => v));
+		}
+
+		[Theory]
+		[InlineData(new[] { 1, 1 }, new[] { 0, 2, 2, 1 }, 3)]
+		[InlineData(new[] { 3, 3, 3, 0, 0, 1 }, new[] { 1, 1, 1, 2 }, 4)]
+		public void DeltaAlgorithmWithLevelsCoversBothLists(int[] x, int[] y, int levels)
+		{
+			SedResult[] script = new DeltaAlgorithm_Quality<int>().Run(x, y, EqualityComparer<int>.Default, v => v % levels);
+			Assert.Equal(x.Length, script.Sum(r => r.X + r.Common));
+			Assert.Equal(y.Length, script.Sum(r => r.Y + r.Common));
 		}
 
 		[Fact]

@@ -229,9 +229,9 @@ namespace QuaveZa.Algorithm
 		PathNode GetEndPath(int n)
 		{
 			var r = GetEndNode(n);
-			// A pending move not yet reported is flushed as one last step with no common run.
-			if (r.PathX != 0 || r.PathY == 0)
-				r = UpdatePath(r, 0); // Pathを修正。
+			// The pending move, even an empty one, is flushed as one last step with no common run;
+			// the path node manager emits there what follows the last match.
+			r = UpdatePath(r, 0); // Pathを修正。
 			return r.PathPrev;
 		}
 	}

@@ -106,9 +106,9 @@ namespace QuaveZa.Rtf {
 			//直前がコントロール ワードの時
 			if (this.prevIsControlWord) {
 				//スペースを入れて要素を分離
-				if (IsControlTextChar(value)) {
+				if (IsControlTextChar(value) || value == ' ') {
 					// The space ends the control word when the next char could be read as part of
-					// it; RTF drops this delimiter space.
+					// it or is a space itself; RTF drops this delimiter space.
 					this.writer.Write(' ');
 				}
 				this.prevIsControlWord = false;

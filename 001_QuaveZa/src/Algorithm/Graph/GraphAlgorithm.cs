@@ -175,9 +175,10 @@ namespace QuaveZa.Algorithm.Graph
 				}
 
 				// 子孫
+				// Indexed loops: a visit may relink entries of these lists (LinkReplace).
 				Status = GraphAlgorithm.StrongComponentStatus.VisitedAll;
-				foreach (StrongComponent<T> next in this.Nexts) next.VisitAll();
-				foreach (StrongComponent<T> prev in this.Prevs) prev.VisitAll();
+				for (int iNext = 0; iNext < this.Nexts.Count; ++iNext) this.Nexts[iNext].VisitAll();
+				for (int iPrev = 0; iPrev < this.Prevs.Count; ++iPrev) this.Prevs[iPrev].VisitAll();
 			}
 
 			/// <summary>
@@ -210,13 +211,14 @@ namespace QuaveZa.Algorithm.Graph
 						// 自分のリストを相手に合流させる。
 
 						// 前後のリンクを付け替える
-						foreach (StrongComponent<T> nextIncluded in this.Nexts)
+						// Indexed loops: a component linked to itself relinks these lists too.
+						for (int iNextIncluded = 0; iNextIncluded < this.Nexts.Count; ++iNextIncluded)
 						{
-							nextIncluded.LinkReplace(this, newSCComponent);
+							this.Nexts[iNextIncluded].LinkReplace(this, newSCComponent);
 						}
-						foreach (StrongComponent<T> prevIncluded in this.Prevs)
+						for (int iPrevIncluded = 0; iPrevIncluded < this.Prevs.Count; ++iPrevIncluded)
 						{
-							prevIncluded.LinkReplace(this, newSCComponent);
+							this.Prevs[iPrevIncluded].LinkReplace(this, newSCComponent);
 						}
 
 						// Lists are appended, not deduplicated, so the merged component may hold
