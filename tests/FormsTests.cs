@@ -84,12 +84,22 @@ namespace Rekisa.Tests
 				layout.TreeLayoutData = SplitWithFloating();
 				TestSupport.PumpUntil(() => false, 200);
 
+				// The floated control shows in its window, at its saved place relative to the layout.
 				Assert.IsType<TreeLayoutWindow>(controls[2].Parent);
 				Assert.True(controls[2].Parent.Visible);
+				Assert.True(controls[2].Visible);
+				Point origin = layout.Parent.PointToScreen(layout.Location);
+				Assert.Equal(new Point(origin.X + 10, origin.Y + 20), controls[2].Parent.Location);
 				TreeLayout.LayoutData data = layout.TreeLayoutData;
 				Assert.Equal(TreeLayout.SplitMode.HSplit, data.RootNode.Mode);
 				Assert.Equal("a", data.RootNode.LayoutNodeLT.ControlNodes[0].Name);
 				Assert.Equal("c", data.WindowNodes.Single().ControlNode.Name);
+				Assert.Equal(new Rectangle(10, 20, 200, 100), data.WindowNodes[0].Bounds);
+
+				// Hiding b closes the split: a's panel leaves the split container.
+				Assert.IsType<SplitterPanel>(controls[0].Parent.Parent);
+				layout.GetControlNode(controls[1]).Visible = false;
+				Assert.IsNotType<SplitterPanel>(controls[0].Parent.Parent);
 
 				// Esc on the floating window hides its node; the layout keeps it as a window.
 				layout.GetControlNode(controls[2]).Visible = false;

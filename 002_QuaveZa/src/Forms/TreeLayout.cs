@@ -320,10 +320,13 @@ namespace QuaveZa.Forms
 				window = new TreeLayoutWindow( owner, controlNode );
 				this.owner = owner;
 
-				// Empty saved bounds leave the window at its default placement.
+				// Empty saved bounds leave the window at its default placement; saved bounds are
+				// relative to the layout's screen position (see Data).
 				if( !data.Bounds.IsEmpty )
 				{
-					window.Bounds = data.Bounds;
+					Rectangle bounds = data.Bounds;
+					bounds.Offset( (Point)owner.Location_InScreen );
+					window.Bounds = bounds;
 				}
 				this.controlNode.Visible = true;
 			}
@@ -360,6 +363,8 @@ namespace QuaveZa.Forms
 
 			public void SetVisible( ControlNode node, bool visible )
 			{
+				// The control may come hidden from a panel, where only one control is shown.
+				node.Control.Visible = visible;
 				window.Visible = visible;
 			}
 
@@ -450,7 +455,8 @@ namespace QuaveZa.Forms
 
 				// The panel is hidden when no restored control is visible, so the parent can
 				// collapse the split.
-				panel.Visible = VisibleState;
+				visibleState = VisibleState;
+				panel.Visible = visibleState;
 			}
 
 
@@ -525,9 +531,10 @@ namespace QuaveZa.Forms
 					return;
 				}
 
-				// Takes the state before the change so the parent is told only when the panel
-				// switches between having and lacking a visible control.
-				bool oldState = VisibleState;
+				// Takes the state last told to the parent (the node already holds its new state), so
+				// the parent is told only when the panel switches between having and lacking a
+				// visible control.
+				bool oldState = visibleState;
 
 				node.Control.Visible = visible;
 				if( visible )
@@ -540,7 +547,8 @@ namespace QuaveZa.Forms
 					}
 				}
 
-				if( oldState != VisibleState && this.parent != null )
+				visibleState = VisibleState;
+				if( oldState != visibleState && this.parent != null )
 				{
 					this.parent.Notify_NodeStateChanged();
 				}
@@ -557,6 +565,7 @@ namespace QuaveZa.Forms
 			}
 
 			LayoutNode parent;
+			bool visibleState;
 		}
 		#endregion
 

@@ -16,6 +16,8 @@ namespace QuaveZa.Forms
 			this.node = node;
 			this.FormBorderStyle = FormBorderStyle.SizableToolWindow;
 			this.ShowInTaskbar = false;
+			// The owner places the window at its saved bounds.
+			this.StartPosition = FormStartPosition.Manual;
 			this.KeyPreview = true;
 			this.Text = node.Control.Text;
 			this.Owner = owner.FindForm();
