@@ -12,13 +12,17 @@ typedef struct { int left, top, right, bottom; } RECT;
 
 static Display *display;
 static XErrorHandler previous_handler;
+static int own_error;
 
 /* Errors on the stand-in's own connection (e.g. a caret whose owner window is already gone)
-   are ignored; all others go to the handler that was there before (Mono's). */
+   are only counted; all others go to the handler that was there before (Mono's). */
 static int ignore_own_errors(Display *d, XErrorEvent *e)
 {
     if (d == display)
+    {
+        own_error++;
         return 0;
+    }
     return previous_handler != NULL ? previous_handler(d, e) : 0;
 }
 
@@ -49,17 +53,43 @@ int ScrollWindowEx(unsigned long hWnd, int dx, int dy, const RECT *prcScroll, co
 }
 
 /* The system caret: one per thread, a black child window of its owner that takes no
-   events. It is created hidden and shows once ShowCaret has caught up with HideCaret. */
+   events. It is created hidden and shows once ShowCaret has caught up with HideCaret.
+   Mono may not have sent a new owner window to the X server yet, so the child window is
+   made on the first call that finds the owner there. */
 static __thread Window caret_owner, caret_window;
-static __thread int caret_hide_count;
+static __thread int caret_created, caret_width, caret_height, caret_x, caret_y, caret_hide_count;
+
+static int caret_window_ready(void)
+{
+    if (caret_window == 0 && caret_created)
+    {
+        unsigned long black = BlackPixel(display, DefaultScreen(display));
+        XSync(display, False); /* errors of earlier requests are not this window's */
+        own_error = 0;
+        Window w = XCreateSimpleWindow(display, caret_owner, caret_x, caret_y,
+                                       (unsigned)caret_width, (unsigned)caret_height, 0, black, black);
+        XSync(display, False);
+        if (own_error != 0)
+            return 0;
+        caret_window = w;
+        if (caret_hide_count == 0)
+            XMapRaised(display, caret_window);
+        XFlush(display);
+    }
+    return caret_window != 0;
+}
 
 int DestroyCaret(void)
 {
-    if (caret_window == 0)
+    if (!caret_created)
         return 0;
-    XDestroyWindow(display, caret_window);
-    XFlush(display);
+    if (caret_window != 0)
+    {
+        XDestroyWindow(display, caret_window);
+        XFlush(display);
+    }
     caret_owner = caret_window = 0;
+    caret_created = 0;
     return 1;
 }
 
@@ -68,21 +98,22 @@ int CreateCaret(unsigned long hWnd, void *hBitmap, int nWidth, int nHeight)
     if (!open_display())
         return 0;
     DestroyCaret();
-    unsigned long black = BlackPixel(display, DefaultScreen(display));
-    caret_window = XCreateSimpleWindow(display, (Window)hWnd, 0, 0,
-                                       (unsigned)(nWidth > 0 ? nWidth : 1), (unsigned)(nHeight > 0 ? nHeight : 1), 0, black, black);
     caret_owner = (Window)hWnd;
+    caret_created = 1;
+    caret_width = nWidth > 0 ? nWidth : 1;
+    caret_height = nHeight > 0 ? nHeight : 1;
+    caret_x = caret_y = 0;
     caret_hide_count = 1;
-    XFlush(display);
+    caret_window_ready();
     return 1;
 }
 
 /* ShowCaret and HideCaret act on the caret of hWnd, or on this thread's caret when hWnd is 0. */
 int ShowCaret(unsigned long hWnd)
 {
-    if (caret_window == 0 || (hWnd != 0 && (Window)hWnd != caret_owner) || caret_hide_count == 0)
+    if (!caret_created || (hWnd != 0 && (Window)hWnd != caret_owner) || caret_hide_count == 0)
         return 0;
-    if (--caret_hide_count == 0)
+    if (--caret_hide_count == 0 && caret_window_ready())
     {
         XMapRaised(display, caret_window);
         XFlush(display);
@@ -92,9 +123,9 @@ int ShowCaret(unsigned long hWnd)
 
 int HideCaret(unsigned long hWnd)
 {
-    if (caret_window == 0 || (hWnd != 0 && (Window)hWnd != caret_owner))
+    if (!caret_created || (hWnd != 0 && (Window)hWnd != caret_owner))
         return 0;
-    if (caret_hide_count++ == 0)
+    if (caret_hide_count++ == 0 && caret_window != 0)
     {
         XUnmapWindow(display, caret_window);
         XFlush(display);
@@ -105,10 +136,15 @@ int HideCaret(unsigned long hWnd)
 /* x and y are client coordinates of the owner window. */
 int SetCaretPos(int x, int y)
 {
-    if (caret_window == 0)
+    if (!caret_created)
         return 0;
-    XMoveWindow(display, caret_window, x, y);
-    XFlush(display);
+    caret_x = x;
+    caret_y = y;
+    if (caret_window_ready())
+    {
+        XMoveWindow(display, caret_window, x, y);
+        XFlush(display);
+    }
     return 1;
 }
 
