@@ -756,6 +756,7 @@ namespace Rekisa.Forms
 			// tabPage_Key
 			// 
 			this.tabPage_Key.Controls.Add(this.shortcutConfigForm);
+			this.tabPage_Key.Padding = new System.Windows.Forms.Padding(8);
 			this.tabPage_Key.Location = new System.Drawing.Point(4, 21);
 			this.tabPage_Key.Name = "tabPage_Key";
 			this.tabPage_Key.Size = new System.Drawing.Size(416, 210);
@@ -764,9 +765,8 @@ namespace Rekisa.Forms
 			// 
 			// shortcutConfigForm
 			// 
-			this.shortcutConfigForm.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
-			| System.Windows.Forms.AnchorStyles.Left)
-			| System.Windows.Forms.AnchorStyles.Right)));
+			// Docked: Mono scales the user control a second time, past the page it is anchored in.
+			this.shortcutConfigForm.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.shortcutConfigForm.Location = new System.Drawing.Point(8, 8);
 			this.shortcutConfigForm.Name = "shortcutConfigForm";
 			this.shortcutConfigForm.Size = new System.Drawing.Size(400, 195);
@@ -829,6 +829,7 @@ namespace Rekisa.Forms
 			// tabPage_AnotherTool
 			// 
 			this.tabPage_AnotherTool.Controls.Add(this.externalToolConfigEditor);
+			this.tabPage_AnotherTool.Padding = new System.Windows.Forms.Padding(8);
 			this.tabPage_AnotherTool.Location = new System.Drawing.Point(4, 21);
 			this.tabPage_AnotherTool.Name = "tabPage_AnotherTool";
 			this.tabPage_AnotherTool.Size = new System.Drawing.Size(416, 210);
@@ -837,9 +838,8 @@ namespace Rekisa.Forms
 			// 
 			// externalToolConfigEditor
 			// 
-			this.externalToolConfigEditor.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
-			| System.Windows.Forms.AnchorStyles.Left)
-			| System.Windows.Forms.AnchorStyles.Right)));
+			// Docked: Mono scales the user control a second time, past the page it is anchored in.
+			this.externalToolConfigEditor.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.externalToolConfigEditor.Location = new System.Drawing.Point(8, 8);
 			this.externalToolConfigEditor.Name = "externalToolConfigEditor";
 			this.externalToolConfigEditor.Size = new System.Drawing.Size(400, 195);

@@ -118,7 +118,11 @@ namespace Rekisa.Forms
 		}
 		private void OnErrorOccured_Impl()
 		{
+			// Mono scales a form by its font when it is first shown (AutoScaleBaseSize), so the
+			// size it was given is set again.
+			Size size = Size;
 			Show();
+			Size = size;
 			
 			string errMsg;
 			// Drains every queued message; null marks the queue as empty.

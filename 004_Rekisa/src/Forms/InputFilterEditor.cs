@@ -670,9 +670,11 @@ namespace Rekisa.Forms
 				return;
 			}
 
-			// RemoveAt drops the selection, so the handler saves this filter before it moves.
-			// Selecting it again reloads it. For example, index 2 is reinserted at 1.
+			// Deselecting first lets the handler save this filter before it moves (Mono raises
+			// the event only after RemoveAt). Selecting it again reloads it. For example, index 2
+			// is reinserted at 1.
 			ListViewItem item = this.listViewFilterSet.Items[index];
+			item.Selected = false;
 			this.listViewFilterSet.Items.RemoveAt(index);
 			item = this.listViewFilterSet.Items.Insert(index-1, item);
 			item.Selected = true;
@@ -688,6 +690,7 @@ namespace Rekisa.Forms
 			// Same as Filter_Up but one place lower. For example, index 0 of 3 is reinserted at 1.
 			// The last item cannot move down.
 			ListViewItem item = this.listViewFilterSet.Items[index];
+			item.Selected = false;
 			this.listViewFilterSet.Items.RemoveAt(index);
 			item = this.listViewFilterSet.Items.Insert(index+1, item);
 			item.Selected = true;
@@ -761,6 +764,7 @@ namespace Rekisa.Forms
 				return;
 			}
 			ListViewItem item = this.listViewRegexList.Items[index];
+			item.Selected = false;
 			this.listViewRegexList.Items.RemoveAt(index);
 			item = this.listViewRegexList.Items.Insert(index-1, item);
 			item.Selected = true;
@@ -774,6 +778,7 @@ namespace Rekisa.Forms
 				return;
 			}
 			ListViewItem item = this.listViewRegexList.Items[index];
+			item.Selected = false;
 			this.listViewRegexList.Items.RemoveAt(index);
 			item = this.listViewRegexList.Items.Insert(index+1, item);
 			item.Selected = true;

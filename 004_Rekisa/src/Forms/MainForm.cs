@@ -1439,6 +1439,9 @@ namespace Rekisa.Forms
             // default size is kept.
             if (config.CmdLineInputFormConfig.WindowSize.Width != -1) {
                 form.Size = config.CmdLineInputFormConfig.WindowSize;
+                // Mono scales a form by its font when it is first shown (AutoScaleBaseSize), so
+                // the saved size is set again.
+                form.Load += delegate { form.Size = config.CmdLineInputFormConfig.WindowSize; };
             }
             form.CmdLine = config.CmdLineInputFormConfig.LastCommandLine;
             

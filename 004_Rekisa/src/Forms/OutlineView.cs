@@ -125,11 +125,14 @@ namespace Rekisa.Forms
 
 		protected override void OnSizeChanged( EventArgs e )
 		{
+			// Under Mono the base drops the double buffer of the old size.
+			base.OnSizeChanged( e );
 			this.Invalidate();
 		}
 
 		protected override void OnVisibleChanged( EventArgs e )
 		{
+			base.OnVisibleChanged( e );
 			this.UpdateWidth();
 		}
 
