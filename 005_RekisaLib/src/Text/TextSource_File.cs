@@ -273,7 +273,9 @@ namespace RekisaLib.Text
 					// string only if it has not been collected yet.
 					this.firstTextList[i] = new WeakReference(text);
 				} else {
-					this.firstTextList[i] = new WeakReference(Decode(bytes, firstEncodingList[i]));
+					// The detection's own texts were decoded in pieces, so another candidate is
+					// read again in one call when it is chosen.
+					this.firstTextList[i] = new WeakReference(null);
 				}
 			}
 			// Fixing the encoding here means later reads go through Read_OneEncoding.
