@@ -98,6 +98,23 @@ namespace Rekisa.Tests
 		}
 
 		[Fact]
+		public void FindOverFilesScrollsTheFoundFileToItsMatch()
+		{
+			string a = Write("a.txt", "one\ntwo\n"), b = Write("b.txt", Lines(1, 601) + "zebra\n");
+			using (MainForm form = Open("-ViewCount=2", a, b))
+			{
+				MainView view = Field<MainView>(form, "mainView");
+				view.ViewManager.SetActiveView_ByDataIndex(0);
+				view.ViewManager.Find(new Config.FindConfig { Text = "zebra", OverFile = true }, true);
+				TextView found = view.Controls.OfType<TextView>().Single(t => t.Visible && t.TextItem.ShortTitle == "b.txt");
+				TestSupport.PumpUntil(() => !view.ViewManager.IsSearchNow && found.ViewRange.Contains(601));
+				Assert.Equal(601, view.ViewManager.ActiveTextItem.CaretState.Range.Begin.Line);
+				Assert.True(found.ViewRange.Contains(601));
+				form.Close();
+			}
+		}
+
+		[Fact]
 		public void PaintToFileWritesTheWholeTexts()
 		{
 			string a = Write("a.txt", "1\n2\n3\n"), b = Write("b.txt", "1\n2\n3\n4\n5\n6\n7\n");

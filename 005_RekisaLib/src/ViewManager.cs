@@ -428,9 +428,9 @@ namespace RekisaLib
 					state.Index = neighbour;
 					state.Range = range;
 					if( differs ) {
-						other.CaretState = new CaretState( true, TextRangeEx.Make( range ) );
 						this.EndSearch();
 						this.SetActiveView_ByDataIndex( neighbour );
+						other.CaretState = new CaretState( true, TextRangeEx.Make( range ) );
 						return;
 					}
 					continue;
@@ -445,9 +445,9 @@ namespace RekisaLib
 					: state.Finder.FindPrev( item, left, right, state.FromEdge, out caret );
 				switch( result ) {
 				case FindResult.Found:
-					item.CaretState = caret;
 					this.EndSearch();
 					this.SetActiveView_ByDataIndex( state.Index );
+					item.CaretState = caret;
 					return;
 				case FindResult.FindEnded:
 					if( state.Index + step < 0 || this.dataManager.Count <= state.Index + step ) { this.EndSearch(); return; }
