@@ -135,6 +135,37 @@ namespace Rekisa.Tests
 		}
 
 		[Fact]
+		public void ASelectedLineKeepsItsUnselectedTextUnderAPaintClip()
+		{
+			string a = Write("a.txt", "aaa\nbbb\nccc ddd\n"), b = Write("b.txt", "x\n");
+			using (MainForm form = Open("-ViewCount=2", a, b))
+			{
+				MainView view = Field<MainView>(form, "mainView");
+				TextView textView = view.Controls.OfType<TextView>().Single(t => t.Visible && t.TextItem.ShortTitle == "a.txt");
+				textView.TextItem.CaretState = new CaretState(true, new TextRangeEx(new TextPosEx(2, 0, 0), new TextPosEx(2, 3, 0)));
+				int lineHeight = view.DrawResource.Font.Height;
+				using (var bitmap = new Bitmap(300, 4 * lineHeight))
+				using (Graphics g = Graphics.FromImage(bitmap))
+				{
+					g.Clear(Color.White);
+					// A paint clips to its invalid rectangle.
+					g.Clip = new Region(new Rectangle(0, 0, bitmap.Width, bitmap.Height));
+					textView.PaintTo(g, new Rectangle(0, 0, bitmap.Width, bitmap.Height));
+					// " ddd" after the selection on line 3 is drawn in the unselected (black) text colour.
+					bool dark = false;
+					for (int x = 0; x < bitmap.Width; x++)
+						for (int y = 2 * lineHeight; y < 3 * lineHeight; y++)
+						{
+							Color c = bitmap.GetPixel(x, y);
+							dark |= c.R < 80 && c.G < 80 && c.B < 80;
+						}
+					Assert.True(dark);
+				}
+				form.Close();
+			}
+		}
+
+		[Fact]
 		public void SettingsDialogOkSavesTheProgramWideSettings()
 		{
 			string a = Write("a.txt", "x\n"), b = Write("b.txt", "y\n");

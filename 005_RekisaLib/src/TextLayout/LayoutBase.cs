@@ -445,13 +445,13 @@ namespace RekisaLib.TextLayout
 			selectRect.Size = new SizeF( pixelSelectRange.Length, LineHeight );
 
 
-			// The line is drawn twice with different clips. clip3 is the old clip XOR the
+			// The line is drawn twice with different clips. clip3 is the old clip without the
 			// selection rectangle, and clip2 is the selection inside the old clip, so each colour
 			// shows only in its own part.
 			Region clip1 = args.Graphics.Clip;
 			Region clip2 = new Region( selectRect );
 			Region clip3 = clip1.Clone();
-			clip3.Xor( clip2 );
+			clip3.Exclude( clip2 );
 			clip2.Intersect( clip1 );
 
 
