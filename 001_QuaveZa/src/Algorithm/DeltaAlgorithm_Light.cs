@@ -39,6 +39,7 @@ namespace QuaveZa.Algorithm
 
 			// A zero seed gives PushResult a previous entry to merge into; if it is still the only
 			// entry at the end, it is dropped, so equal empty inputs yield an empty array.
+			this.result.Clear();
 			this.result.Add(new SedResult(0, 0, 0));
 			this.Run_Impl(xList, yList);
 			if (this.result.Count == 1 && this.result[0] == new SedResult(0, 0, 0))
