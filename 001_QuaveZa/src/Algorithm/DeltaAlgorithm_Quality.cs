@@ -189,7 +189,7 @@ namespace QuaveZa.Algorithm
                             return 0;
                         }
                         lastLevel = level;
-                        rightValue = GetPriorityValue(left.Path, ref level);
+                        rightValue = GetPriorityValue(right.Path, ref level);
                     } while (lastLevel != level);
                     int temp = leftValue.CompareTo(rightValue);
                     if (temp != 0) return temp;
@@ -210,8 +210,9 @@ namespace QuaveZa.Algorithm
                             common += node.Common;
                             disparity += node.X + node.Y;
                         }
-                        else if (lastLevel <= node.Level && lastLevel <= maxLevel)
+                        else if (lastLevel <= node.Level && node.Level <= maxLevel)
                         {
+                            lastLevel = node.Level;
                             common = node.Common;
                             disparity = node.X + node.Y;
                         }
