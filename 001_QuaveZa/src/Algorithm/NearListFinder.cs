@@ -65,6 +65,7 @@ namespace QuaveZa.Algorithm
 				delegate(NearListFinderResult result, int l, int r)
 				{
 					if (result.Left == r && result.Right == l) return false;
+					if (!allowDuplicate && (result.Left == l || result.Left == r || result.Right == l || result.Right == r)) return false;
 					return true;
 				},
 				equals);
