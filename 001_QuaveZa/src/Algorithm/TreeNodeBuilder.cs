@@ -85,6 +85,7 @@ namespace QuaveZa.Algorithm
 				stack.PushLast(new ItemType(name, ToValue(name)));
 				canPush = true;
 			}
+			UpTo(nameCount + 1);
 
 			// In DoNothing mode, a path equal to the open one closes its last node and opens a
 			// fresh sibling with the same name instead of reusing it.
