@@ -305,8 +305,8 @@ namespace QuaveZa {
 		
 		/// <summary>
 		/// Arrays are printed element by element in braces, recursing into nested arrays, because
-		/// Array.ToString gives only the type name. Multi-dimensional arrays are read flat through
-		/// GetValue(i).
+		/// Array.ToString gives only the type name. Multi-dimensional arrays are read flat in
+		/// enumeration order.
 		/// </summary>
 		static string ValueToString(object value) {
 			if (null == value) return "null";
@@ -315,9 +315,10 @@ namespace QuaveZa {
 				var a = (Array) value;
 				StringBuilder b = new StringBuilder();
 				b.Append("{");
-				for (int i = 0; i < a.Length; i++) {
-					if (i != 0) b.Append(",");
-					b.Append(ValueToString(a.GetValue(i)));
+				int i = 0;
+				foreach (object e in a) {
+					if (i++ != 0) b.Append(",");
+					b.Append(ValueToString(e));
 				}
 				b.Append("}");
 				return b.ToString();
