@@ -117,8 +117,9 @@ namespace QuaveZa {
 				}
 			}
 			Type type = src.GetType();
-			// Types for which IsByRef is false come back as the same reference, not as a copy.
-			if (!type.IsByRef) {
+			// Value types and strings come back as they are, since they cannot be changed through
+			// a shared reference.
+			if (type.IsValueType || src is string) {
 				return src;
 			}
 			if (type.IsArray) {
