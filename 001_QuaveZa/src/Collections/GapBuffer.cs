@@ -183,7 +183,7 @@ namespace QuaveZa.Collections
 					ReserveEnd(col.Count);
 				foreach (var item in values)
 				{
-					if (count == array.Length) ReserveEnd(ReserveCount);
+					if (end == array.Length) ReserveEnd(ReserveCount);
 					AddImpl(item);
 				}
 			}
