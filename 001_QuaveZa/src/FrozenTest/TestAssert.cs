@@ -80,11 +80,11 @@ namespace FrozenTest
 			Greater(actual, threshold, null);
 		}
 		/// <summary>
-		/// Delegates to AssertImpl.AreNotEqual, not to a greater-than comparison.
+		/// Delegates to AssertImpl.Greater, a greater-than comparison.
 		/// </summary>
 		public static void Greater<T>(T actual, T threshold, string message) where T : IComparable<T>
 		{
-			string error = AssertImpl.AreNotEqual(actual, threshold, message);
+			string error = AssertImpl.Greater(actual, threshold, message);
 			if(error != null) Fail(error);
 		}
 		public static void GreaterEqual<T>(T actual, T threshold) where T : IComparable<T>
@@ -101,11 +101,11 @@ namespace FrozenTest
 			Less(actual, threshold, null);
 		}
 		/// <summary>
-		/// Delegates to AssertImpl.AreNotEqual, not to a less-than comparison.
+		/// Delegates to AssertImpl.Less, a less-than comparison.
 		/// </summary>
 		public static void Less<T>(T actual, T threshold, string message) where T : IComparable<T>
 		{
-			string error = AssertImpl.AreNotEqual(actual, threshold, message);
+			string error = AssertImpl.Less(actual, threshold, message);
 			if(error != null) Fail(error);
 		}
 		public static void LessEqual<T>(T actual, T threshold) where T : IComparable<T>
