@@ -101,7 +101,13 @@ namespace QuaveZa.IO
                 {
                     Debug.Assert(this.posInNode == 0);
                     this.dataNode.Data = new byte[DataBlockByte];
-                    this.dataNode.DataLength = this.stream.Read(this.dataNode.Data, 0, DataBlockByte);
+                    int length = 0, read;
+                    while (length < DataBlockByte
+                        && (read = this.stream.Read(this.dataNode.Data, length, DataBlockByte - length)) > 0)
+                    {
+                        length += read;
+                    }
+                    this.dataNode.DataLength = length;
                 }
 
                 int remain = Math.Min(count - done, this.dataNode.DataLength - this.posInNode);
