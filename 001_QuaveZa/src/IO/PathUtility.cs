@@ -98,8 +98,8 @@ namespace QuaveZa.IO
                 throw new ArgumentNullException("value");
             }
 
-            // 最後の要素がディレクトリだと文法通りではなく取得に失敗するが、用途上問題ない。
-            value = Path.GetFileName(value);
+            // A relative path is made full against the current folder.
+            value = Path.GetFullPath(value);
 
             // Lower-cased so comparisons built on Normalize ignore case.
             value = value.ToLower();
@@ -294,11 +294,11 @@ namespace QuaveZa.IO
                 }
                 if (path1.Length > path2.Length)
                 {
-                    path1 = Path.GetDirectoryName(path1);
+                    path1 = Path.GetDirectoryName(path1) ?? string.Empty;
                 }
                 else
                 {
-                    path2 = Path.GetDirectoryName(path2);
+                    path2 = Path.GetDirectoryName(path2) ?? string.Empty;
                 }
             }
 
