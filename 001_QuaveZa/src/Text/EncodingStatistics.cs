@@ -320,6 +320,7 @@ namespace QuaveZa.Text
                     char[] failureDocument = recordConfig.ToBaysRecordDocument(failure.Text);
                     BaysDBValue db = GetBaysDBValue(BaysDBKey.Create(successPage, failurePage), true);
                     db.Learn(successDocument, failureDocument, successPage < failurePage);
+                    db.Modified = true;
                 }
             }
         }
