@@ -149,7 +149,7 @@ namespace QuaveZa.Text.TextDecoders
 			{
 				// A missing required preamble adds a fixed 64 plus one per 256 decoded chars; for
 				// example 1000 chars give 64 + 3 = 67 more errors.
-				return isErrorPreamble ? errorCount + text.Length / 256 + 64 : errorCount;
+				return isErrorPreamble && errorCount != long.MaxValue ? errorCount + text.Length / 256 + 64 : errorCount;
 			}
 		}
 
