@@ -59,6 +59,11 @@ namespace QuaveZa.Text.TextDecoders {
 			// The decoded text is encoded again and appended to the bytes still held from the
 			// previous call; comparing that with the raw stream shows how much of the stream
 			// round-trips.
+			if (checkBuf.Length < checkLen + encoding.GetMaxByteCount(textLength + 1)) {
+				byte[] oldCheckBuf = checkBuf;
+				checkBuf = new byte[checkLen + encoding.GetMaxByteCount(textLength + 1)];
+				Array.Copy(oldCheckBuf, checkBuf, checkLen);
+			}
 			checkLen += encoder.GetBytes(textBuf, textOffset, textLength, checkBuf, checkLen, isFinish);
 
 			{
