@@ -50,7 +50,7 @@ namespace QuaveZa.Text
             {
                 // An end at column 0 does not count its own line; a range from (2,3) to (5,0)
                 // covers lines 2 to 4.
-                if (End.Column == 0)
+                if (End.Column <= 0)
                 {
                     return IntRange.FromBeginEnd(Begin.Line, End.Line);
                 }
