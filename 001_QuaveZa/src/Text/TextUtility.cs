@@ -122,7 +122,8 @@ namespace QuaveZa.Text
 							partAction(input.Substring(i0, i1 - i0));
 							separatorAction(separator);
 							i0 = i1 + separator.Length;
-							i1 = i0 - 1;// +forでインクリメントされるためにマイナス1。i0>=1 保障
+							if (separator.Length > 0)
+								i1 = i0 - 1;// +forでインクリメントされるためにマイナス1。i0>=1 保障
 							break;
 						}
 					}
