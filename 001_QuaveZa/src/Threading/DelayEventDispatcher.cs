@@ -27,6 +27,7 @@ namespace QuaveZa.Threading
 			// Pending work is only traced, not run, so a Raise not yet delivered is dropped on
 			// dispose.
 			if (IsWorkExists) Trace.WriteLine("呼び出されないRaiseイベントが残っています。");
+			SetEmptyWork();
 
 			main = null;
 		}
