@@ -12,10 +12,6 @@ namespace QuaveZa.Threading
 		/// <summary>
 		/// アイドル中に処理されます。
 		/// </summary>
-		Idle = 1,
-		/// <summary>
-		/// Queued behind the other low works and taken in order.
-		/// </summary>
-		Low = 2
+		Idle = 1
 	}
 }

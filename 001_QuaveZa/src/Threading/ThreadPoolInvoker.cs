@@ -34,7 +34,7 @@ namespace QuaveZa.Threading {
 		/// スレッド プールのスレッドで作業を実行します。
 		/// </summary>
 		private void Run(object work) {
-			// A Normal call carries its own work item but first drains queued Low items, so Low
+			// A Normal call carries its own work item but first drains queued Idle items, so Idle
 			// work runs on whichever pool thread gets free first.
 			do {
 				MethodT temp;
@@ -65,9 +65,9 @@ namespace QuaveZa.Threading {
 				throw new ArgumentNullException("work");
 			}
 
-			// Low items wait in the shared queue; the pool callback gets no argument and takes
+			// Idle items wait in the shared queue; the pool callback gets no argument and takes
 			// them in queue order.
-			if (level == WorkLevels.Low) {
+			if (level == WorkLevels.Idle) {
 				lock (works) {
 					works.Enqueue(work);
 				}
