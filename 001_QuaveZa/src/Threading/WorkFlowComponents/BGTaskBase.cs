@@ -83,7 +83,9 @@ namespace QuaveZa.Threading.WorkFlowComponents
 			isRunning = false;
 			if(error!=null)
 			{
-				RaiseErrorEvent(error);
+				Exception e = error;
+				error = null;
+				RaiseErrorEvent(e);
 			}
 			// DoCallback still runs after an error and decides whether the task completes.
 			if(DoCallback())
