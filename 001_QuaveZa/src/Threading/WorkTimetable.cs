@@ -127,14 +127,19 @@ namespace QuaveZa.Threading
             DateTime now = DateTime.UtcNow;
             // Each Invoke removes the work from the list first, so the loop always advances to the
             // next earliest item.
-            while (works.Count != 0 && works.Keys[0].Time < now)
+            try
             {
-                works.Keys[0].Invoke();
+                while (works.Count != 0 && works.Keys[0].Time < now)
+                {
+                    works.Keys[0].Invoke();
+                }
             }
-
-            // Re-register for whatever is now first, since the timer entry was consumed by this
-            // callback.
-            UpdateCallback();
+            finally
+            {
+                // Re-register for whatever is now first, since the timer entry was consumed by this
+                // callback.
+                UpdateCallback();
+            }
         }
 
         private class Work : IComparable<Work>, ICancelable
@@ -197,10 +202,16 @@ namespace QuaveZa.Threading
                 // second Invoke, does nothing.
                 isEnd = true;
                 owner.Remove(this);
-                work();
-                if (surely)
+                try
                 {
-                    owner.owner.WorkEnd();
+                    work();
+                }
+                finally
+                {
+                    if (surely)
+                    {
+                        owner.owner.WorkEnd();
+                    }
                 }
             }
 
