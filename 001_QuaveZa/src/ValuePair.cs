@@ -97,8 +97,8 @@ namespace QuaveZa {
 		}
 		/// <doc path='members[@name="Object.ToString"]/*' />
 		public override string ToString() {
-			// Throws if either value is null.
-			return "{" + this.First.ToString() + "," + this.Second.ToString() + "}";
+			// A null value is shown as empty text.
+			return "{" + this.First + "," + this.Second + "}";
 		}
 		/// <summary>
 		/// 2 つの <see cref = "ValuePair{TFirst,TSecond}" /> が等しいかどうかを判断します。
