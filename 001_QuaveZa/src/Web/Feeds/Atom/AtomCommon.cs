@@ -138,7 +138,7 @@ namespace QuaveZa.Web.Feeds.Atom
 				return null;
 			}
 
-			return new Uri(src);
+			return new Uri(src, UriKind.RelativeOrAbsolute);
 		}
 	}
 }

@@ -66,8 +66,8 @@ namespace QuaveZa.Web.Feeds.Atom
             dst.Contributors = ItemToPersons(src.ItemsElementName, src.Items, Ser.ItemsChoiceType1.contributor);
             ItemToGenerator(src.ItemsElementName, src.Items, Ser.ItemsChoiceType1.generator, ref dst.Generator);
             ItemToText(src.ItemsElementName, src.Items, Ser.ItemsChoiceType1.rights, ref dst.Rights);
-            ItemToValue(src.ItemsElementName, src.Items, Ser.ItemsChoiceType1.icon, (Ser.icon s)=> ToUri(s.Text), ref dst.Icon);
-            ItemToValue(src.ItemsElementName, src.Items, Ser.ItemsChoiceType1.logo, (Ser.logo s) => ToUri(s.Text), ref dst.Logo);
+            ItemToValue(src.ItemsElementName, src.Items, Ser.ItemsChoiceType1.icon, (Ser.icon s)=> ToUri(string.Concat(s.Text)), ref dst.Icon);
+            ItemToValue(src.ItemsElementName, src.Items, Ser.ItemsChoiceType1.logo, (Ser.logo s) => ToUri(string.Concat(s.Text)), ref dst.Logo);
 
             // Without entries, Entries stays the shared empty array.
             if (src.entry != null)
@@ -100,8 +100,8 @@ namespace QuaveZa.Web.Feeds.Atom
             dst.Contributors = ItemToPersons(src.ItemsElementName, src.Items, Ser.ItemsChoiceType2.contributor);
             ItemToGenerator(src.ItemsElementName, src.Items, Ser.ItemsChoiceType2.generator, ref dst.Generator);
             ItemToText(src.ItemsElementName, src.Items, Ser.ItemsChoiceType2.rights, ref dst.Rights);
-            ItemToValue(src.ItemsElementName, src.Items, Ser.ItemsChoiceType2.icon, (Ser.icon s) => ToUri(s.Text), ref dst.Icon);
-            ItemToValue(src.ItemsElementName, src.Items, Ser.ItemsChoiceType2.logo, (Ser.logo s) => ToUri(s.Text), ref dst.Logo);
+            ItemToValue(src.ItemsElementName, src.Items, Ser.ItemsChoiceType2.icon, (Ser.icon s) => ToUri(string.Concat(s.Text)), ref dst.Icon);
+            ItemToValue(src.ItemsElementName, src.Items, Ser.ItemsChoiceType2.logo, (Ser.logo s) => ToUri(string.Concat(s.Text)), ref dst.Logo);
 
             return dst;
         }
