@@ -63,8 +63,16 @@ namespace QuaveZa.Drawing
         {
             int al = l.A + r.A;
             ColorInfo result;
-            // Channels are weighted by alpha, so a transparent colour contributes nothing; two
-            // colours with zero alpha divide by zero.
+            if ( al == 0 )
+            {
+                // Two colours with zero alpha are averaged without weights.
+                result.R = ( l.R + r.R ) / 2;
+                result.G = ( l.G + r.G ) / 2;
+                result.B = ( l.B + r.B ) / 2;
+                result.A = 0;
+                return result;
+            }
+            // Channels are weighted by alpha, so a transparent colour contributes nothing.
             result.R = ( l.R * l.A + r.R * r.A ) / al;
             result.G = ( l.G * l.A + r.G * r.A ) / al;
             result.B = ( l.B * l.A + r.B * r.A ) / al;
@@ -92,6 +100,15 @@ namespace QuaveZa.Drawing
             int ar = r.A * rRate;
             int a = al + ar;
             ColorInfo result;
+            if ( a == 0 )
+            {
+                // Two colours with zero alpha are weighted by rate alone.
+                result.R = ( l.R * lRate + r.R * rRate ) / ( lRate + rRate );
+                result.G = ( l.G * lRate + r.G * rRate ) / ( lRate + rRate );
+                result.B = ( l.B * lRate + r.B * rRate ) / ( lRate + rRate );
+                result.A = 0;
+                return result;
+            }
             result.R = ( l.R * al + r.R * ar ) / a;
             result.G = ( l.G * al + r.G * ar ) / a;
             result.B = ( l.B * al + r.B * ar ) / a;
@@ -104,7 +121,7 @@ namespace QuaveZa.Drawing
 
         public override int GetHashCode()
         {
-            return this.ToColor().GetHashCode();
+            return ( R << 16 ) ^ ( G << 8 ) ^ B;
         }
 
         public override bool Equals( object obj )
@@ -114,7 +131,7 @@ namespace QuaveZa.Drawing
 
         public bool Equals( ColorInfo info )
         {
-            // Alpha is not compared, but GetHashCode includes it through ToColor.
+            // Alpha is not compared, and GetHashCode leaves it out as well.
             return ( R == info.R ) && ( G == info.G ) && ( B == info.B );
         }
 
