@@ -92,11 +92,11 @@ namespace QuaveZa.Drawing
         }
 
         /// <summary>
-        /// A default instance has a null FamilyName, so hashing it throws NullReferenceException.
+        /// A default instance has a null FamilyName, which hashes as zero.
         /// </summary>
         public override int GetHashCode()
         {
-            return FamilyName.GetHashCode()
+            return ( FamilyName == null ? 0 : FamilyName.GetHashCode() )
                 ^ EmSize.GetHashCode()
                 ^ Style.GetHashCode()
                 ^ Unit.GetHashCode()
@@ -170,8 +170,8 @@ namespace QuaveZa.Drawing
         }
 
         /// <summary>
-        /// Hashing a default-font value with no family name throws, because FontInfo hashes
-        /// FamilyName.
+        /// Hashing a default-font value with no family name is safe, because FontInfo hashes a null
+        /// FamilyName as zero.
         /// </summary>
         public override int GetHashCode()
         {
