@@ -118,7 +118,7 @@ namespace QuaveZa.Forms.Chart
                 if (this.isX) {
                     textPosition.X = position - textWidth / 2;
                     // The label sits just below the longest tick mark, centred on the tick.
-                    textPosition.Y = this.OverrunSize + 1;
+                    textPosition.Y = bounds.Top + this.OverrunSize + 1;
                 }
                 else {
                     // The label is right-aligned against the tick marks, which grow leftward from
