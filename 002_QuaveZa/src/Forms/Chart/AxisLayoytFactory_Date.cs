@@ -144,8 +144,8 @@ namespace QuaveZa.Forms.Chart
                     while (begin < end)
                     {
                         results.Add(ToScaleMarks(begin, minLevel, level));
-                        // Advances a single month at a time, whatever the step is.
-                        begin = ToDateTime(begin.Year, begin.Month + 1);
+                        // Advances step months at a time.
+                        begin = begin.AddMonths(step);
                     }
                     break;
                 case LevelType_Year:
