@@ -284,8 +284,8 @@ namespace QuaveZa.Forms.Chart
                 {
                     view.AxisLayoutFactory = value;
                     // The minimum margin size depends on the factory's text and overrun sizes.
-                    // This call needs a non-null factory, because GetMaringControlSize calls into
-                    // it.
+                    // GetMaringControlSize calls into the factory, so the size is only updated
+                    // while one is set.
                     this.UpdateMarginSize();
                 }
             }
@@ -317,7 +317,9 @@ namespace QuaveZa.Forms.Chart
 
             void UpdateMarginSize()
             {
-                margin.Size = view.GetMaringControlSize();
+                if (view.AxisLayoutFactory != null) {
+                    margin.Size = view.GetMaringControlSize();
+                }
             }
 
             void viewPort_MappingChanged(object sender, EventArgs e)
@@ -372,8 +374,8 @@ namespace QuaveZa.Forms.Chart
             {
                 get
                 {
-                    // Returns null while no factory is set. The paint handlers call DrawAxis on
-                    // this result directly, so a factory must be set before the axis is painted.
+                    // Returns null while no factory is set. The paint handlers skip drawing the
+                    // axis in that case.
                     if (this.axisLayout == null && this.axisLayoutFactory != null) {
                         // A layout needs a Graphics object to measure text, so a temporary one is
                         // created from the control and disposed once the layout is built.
@@ -408,6 +410,13 @@ namespace QuaveZa.Forms.Chart
 
                 base.OnCreateControl();
             }
+
+            protected override void OnFontChanged(EventArgs e)
+            {
+                // The cached layout was measured with the old font, so it is rebuilt on the next paint.
+                this.axisLayout = null;
+                base.OnFontChanged(e);
+            }
         }
 
         #endregion
@@ -437,7 +446,9 @@ namespace QuaveZa.Forms.Chart
                 bounds.Y = 0;
                 bounds.Height = this.ClientSize.Height;
 
-                AxisLayout.DrawAxis(e.Graphics, bounds);
+                if (AxisLayout != null) {
+                    AxisLayout.DrawAxis(e.Graphics, bounds);
+                }
             }
 
             protected override int GetMaringControlSizeAs(Graphics g)
@@ -478,7 +489,9 @@ namespace QuaveZa.Forms.Chart
                 bounds.X = 0;
                 bounds.Width = this.ClientSize.Width;
 
-                AxisLayout.DrawAxis(e.Graphics, bounds);
+                if (AxisLayout != null) {
+                    AxisLayout.DrawAxis(e.Graphics, bounds);
+                }
             }
 
             protected override int GetMaringControlSizeAs(Graphics g)
