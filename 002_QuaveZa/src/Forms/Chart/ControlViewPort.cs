@@ -126,6 +126,7 @@ namespace QuaveZa.Forms.Chart
 				// Called again because the ViewSize setter computes the mapping before
 				// controlViewSize is used in the new ratio.
 				UpdateMapping();
+				UpdateControlFullRange();
 
 			}
 		}
