@@ -128,8 +128,7 @@ namespace QuaveZa.Forms.Chart
 		/// </summary>
 		public Size ControlFullSize
 		{
-			// Reports ControlViewSize on both axes.
-			get { return new Size( this.xViewPort.ControlViewSize, this.yViewPort.ControlViewSize ); }
+			get { return new Size( this.xViewPort.ControlFullRange, this.yViewPort.ControlFullRange ); }
 		}
 
 		/// <summary>
