@@ -1,9 +1,10 @@
 /*
  * Stand-in for the Windows functions the program calls through P/Invoke (User32.dll and
  * msvcrt.dll), for running under Mono on Linux/X11. Mono loads it in place of those DLLs
- * through the <dllmap> entries in QuaveZa.dll.config and NativeUtility.dll.config.
- * It is not Windows: scrolling repaints the clip rectangle, the system caret is a solid
- * child window of its owner (it does not blink), and the FPU control word is only remembered.
+ * through the <dllmap> entries in QuaveZa.dll.config, QuaveZa.Forms.dll.config and
+ * NativeUtility.dll.config. It is not Windows: scrolling repaints the clip rectangle, the
+ * system caret is a solid child window of its owner (it does not blink), windows have no
+ * Win32 style, menu or frame, and the FPU control word is only remembered.
  */
 #include <stddef.h>
 #include <X11/Xlib.h>
@@ -149,6 +150,14 @@ int SetCaretPos(int x, int y)
 }
 
 int AllowSetForegroundWindow(int pid) { return 1; }
+
+/* An X window has no Win32 style, menu or frame here: GetWindowLong gives 0, GetMenu NULL,
+   and AdjustWindowRectEx leaves the client rectangle as it is. */
+int GetWindowLong(unsigned long hWnd, int nIndex) { return 0; }
+
+void *GetMenu(unsigned long hWnd) { return NULL; }
+
+int AdjustWindowRectEx(RECT *lpRect, int dwStyle, int bMenu, int dwExStyle) { return 1; }
 
 /* _controlfp: keeps the control word, starting with MSVC's default (_CW_DEFAULT). */
 static unsigned int control_word = 0x0009001F;

@@ -1,4 +1,6 @@
+using System;
 using System.Drawing;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace QuaveZa.Forms.ConfigClasses
@@ -28,9 +30,9 @@ namespace QuaveZa.Forms.ConfigClasses
             else
             {
                 Rectangle normalBounds = form.RestoreBounds;
-                // The frame size is taken from the current window and assumed to equal the frame
-                // at normal size.
-                Size clientGap = System.Drawing.Size.Subtract( form.Size, form.ClientSize );
+                // The frame size is taken from the current window, or from its window style when
+                // minimized, and assumed to equal the frame at normal size.
+                Size clientGap = form.WindowState == FormWindowState.Minimized ? FrameGap( form ) : System.Drawing.Size.Subtract( form.Size, form.ClientSize );
                 Location = normalBounds.Location;
                 Size = normalBounds.Size;
                 ClientSize = new Size( normalBounds.Width - clientGap.Width, normalBounds.Height - clientGap.Height );
@@ -67,6 +69,25 @@ namespace QuaveZa.Forms.ConfigClasses
                 else form.WindowState = FormWindowState.Normal;
             }
             else form.WindowState = FormWindowState.Normal;
+        }
+
+        [StructLayout( LayoutKind.Sequential )]
+        private struct RECT { public int Left, Top, Right, Bottom; }
+
+        [DllImport( "User32.dll" )]
+        private static extern int GetWindowLong( IntPtr hWnd, int nIndex );
+
+        [DllImport( "User32.dll" )]
+        private static extern IntPtr GetMenu( IntPtr hWnd );
+
+        [DllImport( "User32.dll" )]
+        private static extern bool AdjustWindowRectEx( ref RECT lpRect, int dwStyle, bool bMenu, int dwExStyle );
+
+        private static Size FrameGap( Form form )
+        {
+            RECT rect = new RECT();
+            AdjustWindowRectEx( ref rect, GetWindowLong( form.Handle, -16 ), GetMenu( form.Handle ) != IntPtr.Zero, GetWindowLong( form.Handle, -20 ) );
+            return new Size( rect.Right - rect.Left, rect.Bottom - rect.Top );
         }
     }
 }
