@@ -26,8 +26,8 @@ namespace QuaveZa.Forms.ConfigClasses
                 if( control is SplitContainer )
                 {
                     var splitContainer = (SplitContainer)control;
-                    // Add throws if two SplitContainers share a name.
-                    splitterDistances.Add( control.Name, splitContainer.SplitterDistance );
+                    // If two SplitContainers share a name, the later one's distance is kept.
+                    splitterDistances[control.Name] = splitContainer.SplitterDistance;
                 }
             }
         }
