@@ -254,7 +254,7 @@ namespace QuaveZa.Forms
 				// with the smaller width.
 				clientSize.Width -= vw;
 				if ( !showX ) {
-					showX = Math.Max( this.viewOrigin.X + clientSize.Width, this.contentsBounds.Right ) - Math.Min( this.viewOrigin.X, this.contentsBounds.Left ) >= clientSize.Width;
+					showX = Math.Max( this.viewOrigin.X + clientSize.Width, this.contentsBounds.Right ) - Math.Min( this.viewOrigin.X, this.contentsBounds.Left ) > clientSize.Width;
 					if ( showX ) {
 						clientSize.Height -= hh;
 					}
