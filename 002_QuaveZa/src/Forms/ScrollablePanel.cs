@@ -237,7 +237,7 @@ namespace QuaveZa.Forms
 				// instead of after the corner, so the origin is shifted back by the corner's size
 				// to keep the margin aligned with the contents.
 				if (leftTopCorner.Visible && leftTopCorner.IsExpandMargin(this))
-					viewOrigin += leftTopCorner.GetOtherMargin(this).Size;
+					viewOrigin -= leftTopCorner.GetOtherMargin(this).Size;
 
 				// The scrolled coordinate is on the margin's long axis; the other axis stays 0 so
 				// a header only scrolls along with the contents.
@@ -835,8 +835,7 @@ namespace QuaveZa.Forms
 			if (e.Delta < 0)
 				y = Math.Min(y, vScrollBar.Maximum - vScrollBar.LargeChange + 1);
 
-			viewOrigin.Y = y;
-			PerformLayout(this, null);
+			SetViewOrigin(new Point(viewOrigin.X, y), true);
 		}
 		/// <summary>
 		///		Scrolls the client area directly in relation to the contents of the scroll bar.
@@ -999,7 +998,7 @@ namespace QuaveZa.Forms
 					view.Width -= vScrollBar.Width;
 				logicalRect = ViewSizeToLogicalRect(view);
 				viewOriginConvert = ViewSizeToViewOrigin(view, viewOrigin);
-				info = new ScrollBarInfo(logicalRect.X, logicalRect.Width, viewOriginConvert.X, size.Width);
+				info = new ScrollBarInfo(logicalRect.X, logicalRect.Width, viewOriginConvert.X, view.Width);
 				if (info.Scrollable)
 					newHScrollMode = ScrollMode.ShowAlways;
 			}
@@ -1011,7 +1010,7 @@ namespace QuaveZa.Forms
 					view.Height -= hScrollBar.Height;
 				logicalRect = ViewSizeToLogicalRect(view);
 				viewOriginConvert = ViewSizeToViewOrigin(view, viewOrigin);
-				info = new ScrollBarInfo(logicalRect.Y, logicalRect.Height, viewOriginConvert.Y, size.Height);
+				info = new ScrollBarInfo(logicalRect.Y, logicalRect.Height, viewOriginConvert.Y, view.Height);
 				if (info.Scrollable)
 					newVScrollMode = ScrollMode.ShowAlways;
 			}
