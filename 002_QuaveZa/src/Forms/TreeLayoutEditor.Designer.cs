@@ -160,9 +160,9 @@ namespace QuaveZa.Forms
             this.columnHeader_PanelNode} );
             this.listView_PanelNode.HeaderStyle = System.Windows.Forms.ColumnHeaderStyle.None;
             this.listView_PanelNode.HideSelection = false;
-            this.listView_PanelNode.Location = new System.Drawing.Point( 0, 108 );
+            this.listView_PanelNode.Location = new System.Drawing.Point( 0, 134 );
             this.listView_PanelNode.Name = "listView_PanelNode";
-            this.listView_PanelNode.Size = new System.Drawing.Size( 113, 134 );
+            this.listView_PanelNode.Size = new System.Drawing.Size( 113, 108 );
             this.listView_PanelNode.TabIndex = 2;
             this.listView_PanelNode.View = System.Windows.Forms.View.Details;
             this.listView_PanelNode.Resize += new System.EventHandler( this.listView_PanelNode_Resize );
