@@ -61,6 +61,7 @@ namespace QuaveZa.Forms
 
 
 			treeView_LayoutNode.SuspendLayout();
+			currentTreeLayout	= null;
 			treeView_LayoutNode.Nodes.Clear();
 			// The root node gets its own label here, while child nodes are named by
 			// SetChildNodeName according to the parent's split direction.
@@ -78,8 +79,8 @@ namespace QuaveZa.Forms
 			}
 			listView_WindowNode.ResumeLayout();
 
-			// currentTreeLayout is not reset here, so if it still refers to a node from the
-			// cleared tree, this call shows that stale node.
+			// currentTreeLayout was reset before the tree was cleared, so this call shows no
+			// node until one is selected.
 			LayoutNode_DataToForm();
 		}
 
@@ -415,8 +416,8 @@ namespace QuaveZa.Forms
 
 
 		/// <summary>
-		/// Only a change between None and a split changes the node's data. A change from HSplit to
-		/// VSplit keeps the same children and just relabels them through SetChildNodeName.
+		/// A change between None and a split rebuilds the node's children. A change from HSplit to
+		/// VSplit keeps the same children, sets the new mode and relabels them through SetChildNodeName.
 		/// </summary>
 		void radioButton_Split_Click( object sender, EventArgs e )
 		{
@@ -433,6 +434,8 @@ namespace QuaveZa.Forms
 
 			} else if ( mode1 != TreeLayout.SplitMode.None && mode2 == TreeLayout.SplitMode.None ) {
 				SplitMode_ToNone();
+			} else {
+				data.Mode	= mode2;
 			}
 
 			LayoutNodeProeprty_SetVisible();
