@@ -17,20 +17,24 @@ namespace QuaveZa
 		[Conditional("DEBUG")]
 		public static void AreEqualPoint(QuaveZa.Drawing.PointD expected, QuaveZa.Drawing.PointD actual, double tolerance)
 		{
+			AreEqualPoint(expected, actual, tolerance, null);
 		}
 		[Conditional("DEBUG")]
 		public static void AreEqualPoint(QuaveZa.Drawing.PointD expected, QuaveZa.Drawing.PointD actual, double tolerance, string message)
 		{
 			string error = FormsAssertImpl.AreEqualPoint(expected, actual, tolerance, message);
+			if (error != null) Fail(error);
 		}
 		[Conditional("DEBUG")]
 		public static void AreEqualRectangle(RectangleF expected, RectangleF actual, double tolerance)
 		{
+			AreEqualRectangle(expected, actual, tolerance, null);
 		}
 		[Conditional("DEBUG")]
 		public static void AreEqualRectangle(RectangleF expected, RectangleF actual, double tolerance, string message)
 		{
 			string error = FormsAssertImpl.AreEqualRectangle(expected, actual, tolerance, message);
+			if (error != null) Fail(error);
 		}
 	}
 }
