@@ -1073,7 +1073,7 @@ namespace Rekisa.Forms
 
 		/// <summary>
 		/// Same as ShowColorDialog, but the preview goes to the outline view. The Cancel button
-		/// restores only the main view.
+		/// restores the main view and the outline view.
 		/// </summary>
 		void SetOutlineViewColor(ref ColorInfo color)
 		{
@@ -1531,10 +1531,11 @@ namespace Rekisa.Forms
 		/// </summary>
 		private void button_Cancel_Click(object sender, EventArgs e)
 		{
-			// Only the main view's draw and view settings are put back. Edits already written into
-			// appConfig stay there, and the outline view keeps its previewed colours.
+			// The main view's draw and view settings and the outline view's settings are put back.
+			// Edits already written into appConfig stay there.
 			mainView.DrawConfig = oldConfig.ViewDrawConfig;
 			mainView.ViewConfig = oldConfig.MainViewConfig;
+			outlineView.Config = oldConfig.OutlineViewConfig;
 		}
 		#endregion
 
