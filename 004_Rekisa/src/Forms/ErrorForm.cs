@@ -103,7 +103,12 @@ namespace Rekisa.Forms
 
 		private void ErrorForm_Closing(object sender, System.ComponentModel.CancelEventArgs e)
 		{
-			// Closing is cancelled so the form is only hidden and stays subscribed to ErrorOccured
+			FormClosingEventArgs fe = e as FormClosingEventArgs;
+			if (fe != null && fe.CloseReason != CloseReason.UserClosing)
+			{
+				return;
+			}
+			// A close by the user is cancelled so the form is only hidden and stays subscribed to ErrorOccured
 			// for later errors.
 			e.Cancel = true;
 			textBox.Text = "";
