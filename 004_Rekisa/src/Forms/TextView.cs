@@ -2306,9 +2306,9 @@ namespace Rekisa.Forms
 			plArg.Graphics = g;
 			plArg.Rect = rect;
 			plArg.TextXOrigin = 0;
-			// The layout is given every text line, clamped to the view line count, so the whole
+			// The layout is given every view line, clamped to the view line count, so the whole
 			// document is painted.
-			plArg.LineRange = IntRange.FromBeginEnd(0, this.text.LineCount);
+			plArg.LineRange = IntRange.FromBeginEnd(0, text.Layout.ActiveLayout.LineCount);
 			plArg.IsDrawCaret = false;
 			plArg.SelectRange.Begin = TextLayout.LogicalToView(text.CaretState.Range.Begin);
 			plArg.SelectRange.End = TextLayout.LogicalToView(text.CaretState.Range.End);
