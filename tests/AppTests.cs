@@ -211,6 +211,13 @@ namespace Rekisa.Tests
 				Assert.Contains("one", report);
 				Assert.Contains("two", report);
 				Assert.DoesNotContain("zero", report);
+
+				// A text that cannot be read stops the report instead of leaving it waiting.
+				data.SetReadyRange(0, 0);
+				data.Insert(2, new[] { new TextItem(new TextSource_File(Path.Combine(this.folder, "missing.txt"))) });
+				var failing = System.Threading.Tasks.Task.Run(() => new ReportFileMaker(data, new IntRange(2, 2)).SaveFCTypeReport(new StringWriter(), new ReportFileMaker.FCTypeReportConfig()));
+				Assert.True(((IAsyncResult)failing).AsyncWaitHandle.WaitOne(15000));
+				Assert.NotNull(failing.Exception);
 			}
 			finally
 			{

@@ -523,8 +523,14 @@ namespace RekisaLib{
 				}
 			}
 
+			// Wakes a waiting TemporaryReady, which then sees errorItem and returns false.
+			AutoResetEvent processEvent = workProcessEvent;
+			if( processEvent != null ){
+				processEvent.Set();
+			}
+
 			// エラー対処されるまで待つ
-			while( errorItem != -1 ){
+			while( errorItem != -1 && !isDispose ){
 				internalEvent.WaitOne();
 			}
 		}
