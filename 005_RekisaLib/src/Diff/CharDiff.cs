@@ -344,11 +344,11 @@ namespace RekisaLib.Diff
 			DiffType result = DiffType.None;
 			for (int i = 0; i < Count; i++)
 			{
-				if (this[i].leftPos + this[i].sameCount != this[i].leftPos)
+				if (this[i].leftPos + this[i].sameCount != this[i + 1].leftPos)
 				{
 					result |= DiffType.AddLeft;
 				}
-				if (this[i].rightPos + this[i].sameCount != this[i].rightPos)
+				if (this[i].rightPos + this[i].sameCount != this[i + 1].rightPos)
 				{
 					result |= DiffType.AddRight;
 				}
