@@ -11,6 +11,7 @@ namespace RekisaLib {
 		/// </summary>
 		public IntRangeMappingList() {
 			// その他
+			this.prevData = new IntRangeMapping[1] {new IntRangeMapping(0,0,int.MaxValue)};
 			this.list.Add(new IntRangeMapping(0,0,int.MaxValue));
 		}
 		
@@ -58,7 +59,9 @@ namespace RekisaLib {
 				m.Src    = s - prevData[j].Dest + prevData[j].Src;
 				m.Dest   = s - mapping.Src     + mapping.Dest;
 				
-				this.list.Add(m);
+				if (m.Length >= 0) {
+					this.list.Add(m);
+				}
 			}
 			this.isSorted = false;
 		}
