@@ -92,14 +92,23 @@ namespace Rekisa.Tests
 			this.manager.MoveViewRange(1);
 			this.manager.SetActiveView(1);
 			string path = Path.GetTempFileName();
+			string folder = path + ".d";
 			try
 			{
 				new OpenInfo(path, new[] { "UTF-8" }, null, null, "new").Open(this.manager, new InputFilter[0]);
 				Assert.Equal(new[] { "a", "b", "new", "c", "d" }, Enumerable.Range(0, this.data.Count).Select(i => this.data.GetTextItem(i).Title));
+
+				// A pattern segment followed by a plain folder looks inside each matched folder.
+				Directory.CreateDirectory(Path.Combine(folder, "x1", "sub"));
+				File.WriteAllText(Path.Combine(folder, "x1", "sub", "f.txt"), "f");
+				new OpenInfo(folder + "/?x.*/sub/f.txt", new[] { "UTF-8" }, null, null, null).Open(this.manager, new InputFilter[0]);
+				Assert.Equal(6, this.data.Count);
+				Assert.Equal(Path.Combine(folder, "x1", "sub", "f.txt"), this.data.GetTextItem(2).Title);
 			}
 			finally
 			{
 				File.Delete(path);
+				if (Directory.Exists(folder)) Directory.Delete(folder, true);
 			}
 		}
 

@@ -270,7 +270,7 @@ namespace RekisaLib {
 							// Matches of this segment become the candidates for the next one.
 							BasicUtility.Swap(ref list1, ref list2);
 						} else {
-							string dirName = "/" + Path.Substring(index, next - index);
+							string dirName = Path.Substring(index, next - index);
 
 							// Iterates backwards so RemoveAt does not skip entries.
 							for (int i = list1.Count - 1; i >= 0; i--) {
