@@ -606,7 +606,7 @@ namespace RekisaLib.Text
 			offsetTextPos = IntRangeMappingList.SrcToDest(inputFilterResult, offsetTextPos);
 			
 			// テキスト上の位置 -> 2次元配列 の 2次元上の位置
-			for(int line = 0;line < text.Length -1;line++) {
+			for(int line = 0;line < text.Length;line++) {
 				int textLength = text[line].Length;
 				if(offsetTextPos <= textLength) {
 					return new TextPos(line, offsetTextPos);
