@@ -21,9 +21,9 @@ namespace RekisaLib.Text
                 char c = text[i];
                 if (c == '\n')
                 {
-                    // Stores the offset of the newline itself, so a column after line 0 counts the
-                    // newline as 0.
-                    list.Add(i);
+                    // Stores the offset just after the newline, so the first character of each
+                    // line is column 0.
+                    list.Add(i + 1);
                 }
             }
 			list.Add(text.Length);
