@@ -222,6 +222,13 @@ namespace Rekisa.Tests
 				Assert.Equal(text, auto.Text);
 				Assert.Equal(encoding.CodePage, auto.Encoding.CodePage);
 				Assert.Equal(text, new TextSource_File(path, new[] { encoding }).Text);
+
+				// A decoded text that is still held is not handed back once the file is written again.
+				string held = auto.Text;
+				File.WriteAllBytes(path, encoding.GetPreamble().Concat(encoding.GetBytes("変更\n")).ToArray());
+				File.SetLastWriteTimeUtc(path, DateTime.UtcNow.AddMinutes(1));
+				Assert.Equal("変更\n", auto.Text);
+				GC.KeepAlive(held);
 			}
 			finally
 			{

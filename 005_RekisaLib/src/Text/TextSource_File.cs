@@ -68,13 +68,13 @@ namespace RekisaLib.Text
 					// 既にロードされた文字列があるならそれを取り出す。
 					if (this.encoding != null && this.firstEncodingList != null) {
 						// Reuses a decoded text only when the chosen encoding was one of the first
-						// candidates and its string is still alive; otherwise the file is read
-						// again.
+						// candidates, its string is still alive and the file has not been written
+						// since it was decoded; otherwise the file is read again.
 						int index = Array.IndexOf(this.firstEncodingList, this.encoding);
 						if (index != -1) {
 							WeakReference weakReference = this.firstTextList[index];
 							string tmpText = (string)weakReference.Target;
-							if (tmpText != null) {
+							if (tmpText != null && File.GetLastWriteTimeUtc(this.filePath) == this.modifyTime) {
 								return tmpText;
 							}
 						}
