@@ -71,8 +71,8 @@ namespace RekisaLib.TextLayout
 			}
 			
 			
+			this.resource = resource;
 			if (reset) {
-				this.resource = resource;
 				nonReturnLayout.SetResource(resource, g);
 			}
 			
