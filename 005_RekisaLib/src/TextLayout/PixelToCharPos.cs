@@ -44,7 +44,7 @@ namespace RekisaLib.TextLayout
             {
                 if (x <= beginX)
                 {
-                    charPos = 0;
+                    charPos = beginChar;
                     return true;
                 }
                 else if (x >= endX || beginChar == text.Length)
