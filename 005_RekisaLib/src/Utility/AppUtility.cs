@@ -148,8 +148,8 @@ namespace RekisaLib.Utility {
 			valueHaba = MeasureCharacterPos(g, format, font, valueAni, tabSize * 2);
 			// Halved because each full-width character is taken as two columns wide.
 			float widthAni = (valueHaba - valueLinchi) / 2;
-			// The smaller candidate width is used as the tab stop.
-			float value = Math.Min(widthX, widthAni);
+			// The larger candidate width is used as the tab stop.
+			float value = Math.Max(widthX, widthAni);
 			format.SetTabStops(0, new float[] { value });
 			return value;
 		}
