@@ -161,8 +161,8 @@ namespace RekisaLib
 					!( diff[1].leftPos != 0 && diff[1].rightPos != 0 ) ) 
 				{
 					elemCount++;
-					sumDelta += ( diff[elemCount + 1].rightPos ) * 2;
-					sumDelta -= ( diff[elemCount + 1].leftPos ) * 2;
+					sumDelta += ( diff[elemCount].rightPos ) * 2;
+					sumDelta -= ( diff[elemCount].leftPos ) * 2;
 				}
 
 				// Each pair of neighbouring entries adds both of their right-minus-left offsets,
