@@ -966,7 +966,7 @@ namespace Rekisa.Forms
 				this.appConfig = appConfig;
 				// Edits to the program-wide settings go into this private deep copy and reach
 				// program.Config only when OK is clicked, so Cancel leaves them untouched.
-				config = ((QuaveZa.DeepCloneable<RekisaConfig>)program.Config).DeepClone();
+				config = program.Config.DeepClone();
 			}
 
 			// 設定の反映
