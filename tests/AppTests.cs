@@ -216,8 +216,7 @@ namespace Rekisa.Tests
 				data.SetReadyRange(0, 0);
 				data.Insert(2, new[] { new TextItem(new TextSource_File(Path.Combine(this.folder, "missing.txt"))) });
 				var failing = System.Threading.Tasks.Task.Run(() => new ReportFileMaker(data, new IntRange(2, 2)).SaveFCTypeReport(new StringWriter(), new ReportFileMaker.FCTypeReportConfig()));
-				Assert.True(((IAsyncResult)failing).AsyncWaitHandle.WaitOne(15000));
-				Assert.NotNull(failing.Exception);
+				Assert.Throws<AggregateException>(() => failing.Wait(15000));
 			}
 			finally
 			{
