@@ -250,6 +250,38 @@ namespace Rekisa.Tests
 			}
 		}
 
+		/// <summary>Runs a menu handler of the form and presses the button that accept picks on the dialog it shows.</summary>
+		static void RunMenuDialog(MainForm form, string handler, Func<Form, IButtonControl> accept)
+		{
+			var timer = new Timer { Interval = 200 };
+			timer.Tick += delegate
+			{
+				Form dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form && f.Visible);
+				if (dialog == null) return;
+				timer.Stop();
+				accept(dialog).PerformClick();
+			};
+			timer.Start();
+			typeof(MainForm).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { form, EventArgs.Empty });
+			timer.Dispose();
+		}
+
+		[Fact]
+		public void FileOutputUnderAllFilesWritesTheTextReportForAPlainName()
+		{
+			string a = Write("a.txt", "same\nleft\n"), b = Write("b.txt", "same\nright\n");
+			using (MainForm form = Open("-ViewCount=2", a, b))
+			{
+				// The first showing makes the dialog, with "all files" chosen.
+				RunMenuDialog(form, "menuItem_File_Output_Click", d => d.CancelButton);
+				string report = Path.Combine(this.folder, "report.txt");
+				Field<SaveFileDialog>(form, "outputFileDialog").FileName = report;
+				RunMenuDialog(form, "menuItem_File_Output_Click", d => d.AcceptButton);
+				Assert.Contains("right", File.ReadAllText(report));
+				form.Close();
+			}
+		}
+
 		/// <summary>A copy of the program in its own folder, so it has its own server and settings.</summary>
 		string InstallProgram()
 		{

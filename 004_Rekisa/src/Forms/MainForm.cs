@@ -1588,8 +1588,8 @@ namespace Rekisa.Forms
 					return;
 				}
 				// With "all files" chosen, the extension picks the format. .emf maps to the dual
-				// EMF/EMF+ entry (3), .bmp to 5 and .png to 6. Any other extension stays at 7,
-				// which matches no case, so nothing is written.
+				// EMF/EMF+ entry (3), .bmp to 5 and .png to 6. Any other name gets the text
+				// report (1).
 				int filterIndex = outputFileDialog.FilterIndex;
 				if (filterIndex == 7) {
 					string fileName = outputFileDialog.FileName.ToLower();
@@ -1601,6 +1601,9 @@ namespace Rekisa.Forms
 					}
 					else if (fileName.EndsWith("png")) {
 						filterIndex = 6;
+					}
+					else {
+						filterIndex = 1;
 					}
 				}
 
