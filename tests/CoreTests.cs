@@ -150,5 +150,17 @@ namespace Rekisa.Tests
 			Assert.Equal(new[] { 1, 4 }, list);
 			Assert.Equal(new[] { "+0,4=4", "?1,2=4", "-1,2=2" }, log);
 		}
+
+		[Fact]
+		public void SyncSetStartsWithTheItemsAlreadyInItsSource()
+		{
+			var source = new QuaveZa.Collections.NotifyDictionary<int, string>();
+			source.Add(1, "a");
+			var sync = QuaveZa.Collections.NotifySetOp.Of(source.Values).ToSyncSet(v => v.ToUpper());
+			source.Add(2, "b");
+			Assert.Equal(new[] { "A", "B" }, sync.OrderBy(v => v));
+			source.Remove(1);
+			Assert.Equal(new[] { "B" }, sync);
+		}
 	}
 }

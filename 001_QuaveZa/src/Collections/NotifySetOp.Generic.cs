@@ -41,14 +41,15 @@ namespace QuaveZa.Collections
         }
 
         /// <summary>
-        /// Only Added and Removed events after this call are mirrored, so items already present are
-        /// not copied, and the handlers stay attached to source.
+        /// Items already present are copied first, then Added and Removed events are mirrored;
+        /// the handlers stay attached to source.
         /// </summary>
         public INotifySet<R> ToSyncSet<R>(FunctionT<T, R> create)
         {
             if (create == null) throw new ArgumentNullException("create");
 
             NotifyDictionary<T, R> table = new NotifyDictionary<T, R>();
+            foreach (T item in source) table.Add(item, create(item));
             source.Added += (sender, e) =>
             {
                 // Add on a dictionary-like table may reject a value that is added twice.
