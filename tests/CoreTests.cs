@@ -59,6 +59,7 @@ namespace Rekisa.Tests
 			SedResult[] folded = new SedAlgorithm().Run(EditGraphFactory.Create<string>(x, y, StringComparer.OrdinalIgnoreCase));
 			Assert.Equal(0, exact.Sum(r => r.Common));
 			Assert.Equal(3, folded.Sum(r => r.Common));
+			Assert.Equal(3, new DeltaAlgorithm_Quality<string>().Run(x, y, StringComparer.OrdinalIgnoreCase, v => 0).Sum(r => r.Common));
 			// The reverse graph swaps the axes.
 			IEditGraph graph = EditGraphFactory.Create<string>(x, y, StringComparer.OrdinalIgnoreCase);
 			Assert.Equal(graph.Width, graph.GetReverse().Height);

@@ -85,7 +85,7 @@ namespace QuaveZa.Algorithm
 
                 if (xData.CurrentList == xList && yData.CurrentList == yList)
                 {
-                    var result = algorithm_light.Run(EditGraphFactory.Create(xList, yList));
+                    var result = algorithm_light.Run(EditGraphFactory.Create(xList, yList, owner.comparer));
                     if (result.Length == 0) return prev;
                     prev = PathNode.Create(prev, 0, 0, result[0].Common, level);
                     for (int i = 1; i < result.Length; i++)
@@ -100,7 +100,7 @@ namespace QuaveZa.Algorithm
                     root.Path = prev;
                     root.X = DataPosition.GetFirst(xData.RangeList);
                     root.Y = DataPosition.GetFirst(yData.RangeList);
-                    return algorithm_custom.Run(EditGraphFactory.Create(xData.CurrentList, yData.CurrentList), this).Path;
+                    return algorithm_custom.Run(EditGraphFactory.Create(xData.CurrentList, yData.CurrentList, owner.comparer), this).Path;
                 }
             }
             #region IPathNodeManager<EndNode> メンバ
