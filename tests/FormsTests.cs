@@ -81,6 +81,8 @@ namespace Rekisa.Tests
 				var layout = new TreeLayout(form, controls) { Dock = DockStyle.Fill };
 				form.Controls.Add(layout);
 				form.Show();
+				// A new layout shows its first control, and its data says so.
+				Assert.Equal(new[] { true, false, false }, layout.TreeLayoutData.RootNode.ControlNodes.Select(n => n.Visible));
 				layout.TreeLayoutData = SplitWithFloating();
 				TestSupport.PumpUntil(() => false, 200);
 

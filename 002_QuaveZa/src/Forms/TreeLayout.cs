@@ -433,6 +433,8 @@ namespace QuaveZa.Forms
 					controlList[i].Visible = i == 0;
 					controlNodes[i] = new ControlNode( this, controlList[i], false );
 				}
+				// The first node records its shown state too, so saved data and VisibleState match.
+				if( controlNodes.Length != 0 ) controlNodes[0].Visible = true;
 			}
 
 			public PanelNode( ControlNodeData[] controlList, LayoutNode parent, TreeLayout owner )
