@@ -270,13 +270,13 @@ namespace RekisaLib.TextLayout
 		protected virtual DiffData_Double GetLineDiffData( IntRange line )
 		{
 			// The view range is mapped to logical lines for lookup, and each returned position is
-			// mapped back to view lines with ViewToLogical.
+			// mapped back to view lines with LogicalToView.
 			DiffData_Double dd = NonReturnLayoutInstance.GetLineDiffData(
 				LayoutInterface.ViewToLogical( line )
 			);
 			for ( int i = 0; i < dd.items.Length; i++ )
 			{
-				dd.items[i].pos = LayoutInterface.ViewToLogical( dd.items[i].pos );
+				dd.items[i].pos = LayoutInterface.LogicalToView( dd.items[i].pos );
 			}
 			return dd;
 		}
