@@ -153,6 +153,13 @@ namespace Rekisa.Tests
 		}
 
 		[Fact]
+		public void MakeHresultTakesTheShiftedFacilityConstants()
+		{
+			Assert.Equal(QuaveZa.Windows.Com.HRESULTs.E_ACCESSDENIED,
+				QuaveZa.Windows.Com.HRESULTs.MAKE_HRESULT(1, QuaveZa.Windows.Com.FACILITYs.FACILITY_WIN32, 5));
+		}
+
+		[Fact]
 		public void SyncSetStartsWithTheItemsAlreadyInItsSource()
 		{
 			var source = new QuaveZa.Collections.NotifyDictionary<int, string>();

@@ -76,9 +76,10 @@ namespace QuaveZa.Windows.Com
 
 		public static int MAKE_HRESULT(int severity, int facility, int code)
 		{
-			// Severity 1 shifted by 31 sets the sign bit and gives a negative result; facility and
-			// code are not masked, so out-of-range parts overlap.
-			return severity << 31 | facility << 16 | code;
+			// Severity 1 shifted by 31 sets the sign bit and gives a negative result. facility is a
+			// FACILITYs constant, already shifted into place; facility and code are not masked, so
+			// out-of-range parts overlap.
+			return severity << 31 | facility | code;
 		}
 	}
 }
